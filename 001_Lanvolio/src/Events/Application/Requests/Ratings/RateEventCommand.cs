@@ -1,0 +1,64 @@
+using Lanvolio.Application.Repository;
+using Lanvolio.Events.Models.Entities;
+using Lanvolio.Utility.Requests;
+using Lanvolio.Utility.DTO.Results;
+using Microsoft.EntityFrameworkCore;
+
+namespace Lanvolio.Events.Application.Requests.Ratings
+{
+    public class RateEventCommand : ICommand
+    {
+        public Guid EventId { get; set; }
+
+        public int Rating { get; set; }
+    }
+
+    public class RateEventCommandHandler : ICommandHandler<RateEventCommand>
+    {
+        private readonly ILanvolioContext _context;
+
+        public RateEventCommandHandler(ILanvolioContext context)
+        {
+            _context = context;
+        }
+        public async Task<IResult> Handle(RateEventCommand request, CancellationToken cancellationToken)
+        {
+            var eventObj = await _context.Events.FirstOrDefaultAsync(d => d.Id == request.EventId);
+
+            if (eventObj is null)
+            {
+                return Result.NotFound("Event not found!");
+            }
+
+            if (eventObj.StartDate > DateTime.UtcNow)
+            {
+                return Result.Failure("Invalid attempt to rate event when not ended");
+            }
+
+            if (!await _context.RatingOptions.AnyAsync(d => d.Value == request.Rating, cancellationToken))
+            {
+                return Result.Failure("Invalid rating value");
+            }
+
+            if (await _context.EventRatings.AnyAsync(d => d.UserId == Guid.NewGuid()))
+            {
+                return Result.Failure("You have already rated this event");
+            }
+
+            var rating = new EventRating
+            {
+                Rating = request.Rating,
+                DateCreated = DateTime.UtcNow
+            };
+
+            _context.EventRatings.Add(rating);
+
+            if ((await _context.SaveChangesAsync(cancellationToken) > 0))
+            {
+                return Result.Success("Rating successful");
+            }
+
+            return Result.Failure("Unable to rate event at this time");
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using FluentValidation;
+using Lanvolio.Application.Repository;
+using Lanvolio.Events.Models.Entities;
+using Lanvolio.Utility.DTO.Results;
+using Lanvolio.Utility.Requests;
+using MediatR;
+
+namespace Lanvolio.Events.Application.Requests;
+
+public  class SetEventReminderCommand:ICommand<Guid>
+{
+    public Guid EventId { get; set; }
+
+    public int Interval { get; set; }
+    /// <summary>
+    /// The internal setters mean only code in this assembly can assign these times.
+    /// </summary>
+    public TimeSpan StartTime { get; internal set; }
+    public TimeSpan StopTime { get; internal set; }
+}

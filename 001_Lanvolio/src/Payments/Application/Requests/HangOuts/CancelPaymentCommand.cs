@@ -1,0 +1,12 @@
+using Lanvolio.Application.Repository;
+using Lanvolio.Utility;
+using Lanvolio.Utility.DTO.Results;
+using Lanvolio.Utility.Requests;
+using Microsoft.EntityFrameworkCore;
+
+namespace Lanvolio.Payments.Application.Requests.HangOuts;
+
+public class CancelPaymentCommand : ICommand<IResult>
+{
+    public Guid PaymentId { get; set; }
+}

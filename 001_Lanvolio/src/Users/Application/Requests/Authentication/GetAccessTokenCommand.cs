@@ -1,0 +1,12 @@
+using Microsoft.AspNetCore.Http;
+using Lanvolio.Users.Models.Entities;
+using Lanvolio.Utility.Models;
+using Lanvolio.Utility.Requests;
+using Lanvolio.Utility.Services;
+
+namespace Lanvolio.Users.Application.Requests.Authentication
+{
+	public class GetAccessTokenCommand
+	{
+	}
+}

@@ -1,0 +1,68 @@
+using Lanvolio.Application.Repository;
+using Lanvolio.Users.Models.Entities;
+using Lanvolio.Utility;
+using Lanvolio.Utility.DTO.Results;
+using Lanvolio.Utility.Enums;
+using Lanvolio.Utility.Requests;
+using MediatR;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Lanvolio.Users.Application.Requests.Users
+{
+    internal class ConfirmRegistrationCommand : Command
+    {
+        public string ConfirmationCode { get; set; } = null!;
+
+        public class Handler : CommandHandler<ConfirmRegistrationCommand>
+        {
+            private readonly ILanvolioContext _IUserContext;
+            private readonly ILogger _logger;
+            private readonly IMediator _mediator;
+            private readonly UserIdentity _userIdentity;
+
+            public Handler(ILanvolioContext IUserContext, ILogger<ConfirmRegistrationCommand> logger, IMediator mediator, UserIdentity userIdentity)
+            {
+                _IUserContext = IUserContext;
+                _logger = logger;
+                _mediator = mediator;
+                _userIdentity = userIdentity;
+            }
+
+            public override async Task<IResult> Handle(ConfirmRegistrationCommand request, CancellationToken cancellationToken)
+            {
+                var confirmationToken = await _IUserContext.UserRegistrationConfirmationCodes.Where(d => d.UserId == _userIdentity.UserId && d.ConfirmationCode == request.ConfirmationCode)
+                    .FirstOrDefaultAsync();
+
+                if (confirmationToken == null)
+                {
+                    return Result.NotFound("Invalid confirmation code");
+                }
+
+                var user = await _IUserContext.Users.FindAsync(confirmationToken.UserId);
+
+                user.Status = RecordStatus.Active;
+                confirmationToken.Status = RecordStatus.Active;
+
+                if ((await _IUserContext.SaveChangesAsync(cancellationToken)) >= 1)
+                {
+                    _mediator.Publish(new UserRegistrationConfirmedEvent()
+                    {
+                        Email = user.Email,
+                        FirstName = user.FirstName,
+                        LastName = user.LastName,
+                        PhoneNo = user.PhoneNo,
+                        UserId = confirmationToken.UserId,
+                        UserName = user.Email
+                    }, cancellationToken);
+                    return Result.Success("User registered successfully", null);
+                }
+
+                return Result.Failure("Unable to confirm registration. Please try again");
+            }
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using Lanvolio.Utility;
+using Lanvolio.Utility.DTO.Results;
+using Lanvolio.Utility.Enums;
+using Lanvolio.Utility.Requests;
+using Lanvolio.Application.Repository;
+using Lanvolio.Users.Models.Entities;
+
+using Microsoft.EntityFrameworkCore;
+
+namespace Lanvolio.Users.Requests.Users;
+
+public class SetUserRoleCommand : ICommand
+{
+    public Guid UserId { get; set; }
+    public Guid[] RoleIds { get; set; }
+}
+
+public class SetUserRoleCommandHandler(ILanvolioContext IUserContext) : ICommandHandler<SetUserRoleCommand>
+{
+    private readonly ILanvolioContext _IUserContext = IUserContext;
+
+    public async Task<IResult> Handle(SetUserRoleCommand request, CancellationToken cancellationToken)
+    {
+        var user = await _IUserContext.Users.FirstOrDefaultAsync(d => d.Id == request.UserId);
+        if (user == null)
+        {
+            return Result.NotFound("User profile does not exist");
+        }
+
+        user.UserRoles.ForEach(d => d.Status = RecordStatus.Deleted);
+        user.UserRoles.AddRange(request.RoleIds.Select(d => new UserRole
+        {
+            RoleId = d,
+            UserId = request.UserId
+        }));
+
+        if ((await _IUserContext.SaveChangesAsync(cancellationToken)) > 0)
+        {
+            return Result.Success("User role assigned successfully");
+        }
+
+        return Result.Failure("Unable to assign roles at the moment. Please try again");
+    }
+}

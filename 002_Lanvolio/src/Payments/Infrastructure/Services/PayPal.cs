@@ -1,0 +1,18 @@
+using Lanvolio.Payments.Application.Services;
+using Lanvolio.Models.Payments.DTO;
+using System.Net.Http;
+
+namespace Lanvolio.Payments.Infrastructure.Services
+{
+    public class PayPal : IPaymentProvider
+    {
+        private readonly HttpClient _httpClient;
+
+        public string Name => "PayPal";
+
+        public PayPal(HttpClient httpClient)
+        {
+            _httpClient = httpClient;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Lanvolio.Payments.Application.Services;
+using Lanvolio.Models.Payments.DTO;
+using System.Net.Http;
+
+namespace Lanvolio.Payments.Infrastructure.Services
+{
+    public class Paystack : IPaymentProvider
+    {
+        private readonly HttpClient _httpClient;
+        public string Name => "Paystack";
+
+        public Paystack(HttpClient httpClient)
+        {
+            _httpClient = httpClient;
+        }
+    }
+}
