@@ -1,3 +1,4 @@
+using FluentValidation;
 using MediatR;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -13,7 +14,9 @@ namespace Lanvolio.Application
 
       // Only this assembly is scanned, so request handlers defined in other assemblies are not
       // registered here.
-      services.AddMediatR(config => config.RegisterServicesFromAssembly(assembly));
+      services.AddMediatR(config => config.RegisterServicesFromAssembly(assembly)
+        .AddOpenBehavior(typeof(ValidationBehavior<,>)));
+      services.AddValidatorsFromAssembly(assembly);
 
       return services;
     }

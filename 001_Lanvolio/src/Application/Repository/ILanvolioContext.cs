@@ -1,8 +1,6 @@
 using Lanvolio.Utility.Extensions;
 using Microsoft.EntityFrameworkCore;
-using Lanvolio.Banking.Models.Entities;
 using Lanvolio.Events.Models.Entities;
-using Lanvolio.locations.Models.Entities;
 using Lanvolio.Locations.Models.Entities;
 using Lanvolio.Models.Events.Entities;
 using Lanvolio.Models.Payments.Entities;

@@ -2,7 +2,6 @@ using System.Linq;
 using Lanvolio.Application.Repository;
 using Lanvolio.Events.Models.Entities;
 using Lanvolio.Locations.Models.Entities;
-using Lanvolio.Models.Payments.Enums;
 using Lanvolio.Payments.Models.Entities;
 using Lanvolio.Users.Models.Entities;
 using Lanvolio.Utility.Enums;

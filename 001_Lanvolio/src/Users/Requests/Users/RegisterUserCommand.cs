@@ -1,10 +1,7 @@
 using Lanvolio.Utility.DTO.Results;
-using Lanvolio.Utility.Email;
 using Lanvolio.Utility.Enums;
-using Lanvolio.Utility.Options;
 using Lanvolio.Utility.Requests;
 using Lanvolio.Utility.Services;
-using Lanvolio.Utility.Services.Email;
 using FluentValidation;
 using MediatR;
 using Microsoft.EntityFrameworkCore;

@@ -1,9 +1,7 @@
 using System.Security.Cryptography;
 using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
-using Lanvolio.Utility.Email;
 using Lanvolio.Utility.Enums;
-using Lanvolio.Utility.Options;
 using Lanvolio.Utility.Requests;
 using Lanvolio.Utility.Services.Notifications;
 using Microsoft.EntityFrameworkCore;

@@ -13,5 +13,9 @@ namespace Lanvolio.Payments.Infrastructure.Services
         {
             _httpClient = httpClient;
         }
+
+        public Task<bool> IsPaymentValid(string referenceNo, decimal amount) => Task.FromResult(false);
+
+        public Task<string> GetPaymentUrl(PaymentDetailsParam paymentInfo) => Task.FromResult(string.Empty);
     }
 }

@@ -7,7 +7,6 @@ using Lanvolio.Models.Payments.DTO;
 using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
 using Lanvolio.Utility.Extensions;
-using Lanvolio.Utility.Fluent;
 using Lanvolio.Utility.Requests;
 using MediatR;
 using Microsoft.EntityFrameworkCore;

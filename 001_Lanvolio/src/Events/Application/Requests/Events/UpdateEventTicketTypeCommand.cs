@@ -1,5 +1,6 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Events.Models.DTO;
+using Lanvolio.Models.Events.Entities;
 using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
 using Lanvolio.Utility.Requests;

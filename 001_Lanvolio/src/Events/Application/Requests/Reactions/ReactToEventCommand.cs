@@ -1,7 +1,6 @@
 using FluentValidation;
 using Lanvolio.Application.Repository;
 using Lanvolio.Application.Repository.Extensions;
-using Lanvolio.Core.FluentValidator.Results;
 using Lanvolio.Events.Application.Events;
 using Lanvolio.Events.Models.Entities;
 using Lanvolio.Models.Events.DTO;

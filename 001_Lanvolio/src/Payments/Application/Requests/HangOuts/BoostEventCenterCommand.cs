@@ -6,7 +6,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Lanvolio.Payments.Application.Requests.HangOuts;
 
-public class BoostEventCenterCommand : ICommand<IResult>
+public class BoostEventCenterCommand : ICommand
 {
     public Guid EventCentreId { get; set; }
 

@@ -6,7 +6,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Lanvolio.Payments.Application.Requests.HangOuts;
 
-public class CancelPaymentCommand : ICommand<IResult>
+public class CancelPaymentCommand : ICommand
 {
     public Guid PaymentId { get; set; }
 }

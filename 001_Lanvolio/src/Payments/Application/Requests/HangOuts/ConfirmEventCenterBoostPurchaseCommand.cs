@@ -7,7 +7,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Lanvolio.Payments.Application.Requests.HangOuts;
 
-public class ConfirmEventCenterBoostPurchaseCommand: ICommand<IResult>
+public class ConfirmEventCenterBoostPurchaseCommand: ICommand
 {
     public string ReferenceNo { get; set; }
 }

@@ -3,12 +3,11 @@ using Lanvolio.Payments.Application.Services;
 using Lanvolio.Payments.Models.Enums;
 using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
-using Lanvolio.Utility.Messaging;
 using Lanvolio.Utility.Requests;
 using Microsoft.EntityFrameworkCore;
 
 namespace Lanvolio.Payments.Application.Requests.Payments;
-public class ConfirmPaymentCommand : ICommand<IResult>
+public class ConfirmPaymentCommand : ICommand
 {
     public string ReferenceNo { get; set; }
 }

@@ -1,6 +1,5 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Application.Repository.Extensions;
-using Lanvolio.Events.Application.Util;
 using Lanvolio.Events.Models.DTO;
 using Lanvolio.Models.Payments.DTO;
 using Lanvolio.Utility.DTO.Results;
@@ -26,7 +25,7 @@ public class GetEventPaymentDetailsQuery : IQuery<EventPaymentDetailDto>
             try
             {
                 var paymentDetails = await context.Events.Include(d => d.TicketPurchases)
-                        .Where(d => d.Id == request.EventId && d.Status == EventStatus.Confirmed)
+                        .Where(d => d.Id == request.EventId && d.Status == Lanvolio.Utility.Enums.RecordStatus.Active)
                         .Select(d => new EventPaymentDetailDto
                         {
                             EventId = d.Id,

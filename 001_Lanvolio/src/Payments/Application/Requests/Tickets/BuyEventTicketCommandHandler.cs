@@ -121,7 +121,7 @@ public class BuyEventTicketCommandHandler : ICommandHandler<BuyEventTicketComman
                 paymentChannelId = "Lanvolio"; //no payment required
             }
 
-            var ticketPurchase = new Payments.Models.Entities.TicketPurchase
+            var ticketPurchase = new Lanvolio.Payments.Models.Entities.TicketPurchase
             {
                 Id = Guid.NewGuid(),
                 EventId = request.EventId,
@@ -133,7 +133,7 @@ public class BuyEventTicketCommandHandler : ICommandHandler<BuyEventTicketComman
                 TicketCount = request.TicketCount,
                 Amount = ticketInfo.Amount,
                 TicketTypeName = ticketInfo.Name,
-                Payment = new Payments.Models.Entities.Payment
+                Payment = new Lanvolio.Payments.Models.Entities.Payment
                 {
                     Id = Guid.NewGuid(),
                     Amount = amountToPay,

@@ -2,14 +2,13 @@ using Lanvolio.Application.Repository;
 using Lanvolio.Payments.Application.Services;
 using Lanvolio.Payments.Models.Enums;
 using Lanvolio.Utility.DTO.Results;
-using Lanvolio.Utility.Messaging;
 using Lanvolio.Utility.Requests;
 using MediatR;
 using Microsoft.EntityFrameworkCore;
 
 namespace Lanvolio.Payments.Application.Requests.Tickets;
 
-public class ConfirmTicketPurchaseCommand : ICommand<IResult>
+public class ConfirmTicketPurchaseCommand : ICommand
 {
     public string ReferenceNo { get; set; }
 }

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using Lanvolio.Users.Models.Entities;
-using Lanvolio.Utility.Models;
 using Lanvolio.Utility.Requests;
 using Lanvolio.Utility.Services;
 

@@ -1,6 +1,5 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Application.Repository.Extensions;
-using Lanvolio.Models.FileServer;
 using Lanvolio.Users.DTO;
 using Lanvolio.Users.Models.Entities;
 using Lanvolio.Utility;

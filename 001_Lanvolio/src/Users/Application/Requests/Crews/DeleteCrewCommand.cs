@@ -1,6 +1,5 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Models;
-using Lanvolio.Models.Activity;
 using Lanvolio.Users.Models.Entities;
 using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;

@@ -41,7 +41,7 @@ public class GetUserProfileQuery : IRequest<Result<UserProfileDto>>
                     Bio = d.Bio,
                     WalletId = d.Wallets.Where(s => s.UserId == request.UserId).Select(s => s.Id)
                         .FirstOrDefault(),
-                    HostedEvents = _userContext.Events.Count(d => d.UserId == request.UserId && d.Status == Lanvolio.Models.EventStatus.Active),
+                    HostedEvents = _userContext.Events.Count(d => d.UserId == request.UserId && d.Status == Lanvolio.Utility.Enums.RecordStatus.Active),
                     Personas = d.UserPersonas.Select(d => new Events.Models.DTO.PersonaDto()
                     {
                         Name = d.Persona.Name,

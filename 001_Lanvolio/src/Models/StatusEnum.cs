@@ -1,0 +1,6 @@
+namespace Lanvolio.Models.Enums;
+
+public enum StatusEnum
+{
+    Active
+}
