@@ -163,6 +163,7 @@ public static class DbInitializer
                 CountryId = country.Id,
                 Handle = "@admin",
                 PhoneNo = "08000000000",
+                UserType = UserType.Admin,
                 MustChangePassword = true,
                 UserRoles = new List<UserRole>
                 {
