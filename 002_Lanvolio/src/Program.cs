@@ -181,9 +181,12 @@ app.Run();
 // Each endpoint sends its request through MediatR and answers the handler's result as JSON.
 static async Task<IResult> Send(ISender sender, object request) => Results.Ok(await sender.Send(request));
 
-static void Post<T>(RouteGroupBuilder group, string route) => group.MapPost(route, (T request, ISender sender) => Send(sender, request));
+// A command sent without a body is sent with its defaults.
+static void Post<T>(RouteGroupBuilder group, string route) where T : new() =>
+    group.MapPost(route, (T request, ISender sender) => Send(sender, request ?? new T()));
 
-static void Put<T>(RouteGroupBuilder group, string route) => group.MapPut(route, (T request, ISender sender) => Send(sender, request));
+static void Put<T>(RouteGroupBuilder group, string route) where T : new() =>
+    group.MapPut(route, (T request, ISender sender) => Send(sender, request ?? new T()));
 
 static void Get<T>(RouteGroupBuilder group, string route) where T : new() =>
     group.MapGet(route, (HttpContext http, ISender sender) => Send(sender, FromQuery<T>(http.Request.Query)));

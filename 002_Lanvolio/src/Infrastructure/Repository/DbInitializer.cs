@@ -247,6 +247,20 @@ public static class DbInitializer
                 context.EventAdvertCoverageTypes.AddRange(coverageTypes);
             }
             
+            if (!context.RatingOptions.Any())
+            {
+                var ratingOptions = new List<RatingOption>
+                {
+                    new RatingOption {Id = Guid.NewGuid(), Name = "Poor", Description = "One star", Value = 1},
+                    new RatingOption {Id = Guid.NewGuid(), Name = "Fair", Description = "Two stars", Value = 2},
+                    new RatingOption {Id = Guid.NewGuid(), Name = "Good", Description = "Three stars", Value = 3},
+                    new RatingOption {Id = Guid.NewGuid(), Name = "Very Good", Description = "Four stars", Value = 4},
+                    new RatingOption {Id = Guid.NewGuid(), Name = "Excellent", Description = "Five stars", Value = 5},
+                };
+
+                context.RatingOptions.AddRange(ratingOptions);
+            }
+
             // Every Add above is only tracked until this point, so nothing from this seed is
             // stored before this call.
             if (context.Save())

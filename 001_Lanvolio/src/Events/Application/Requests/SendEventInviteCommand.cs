@@ -3,6 +3,8 @@ using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
 using Lanvolio.Utility.Enums;
 using Lanvolio.Utility.Requests;
+using Lanvolio.Utility.Services.Notifications;
+using Lanvolio.Utility.Services.Notifications.Models;
 using MediatR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -35,11 +37,13 @@ public class SendEventInviteCommand:Command
     {
         private readonly ILanvolioContext _context;
         private readonly ILogger _logger;
+        private readonly NotificationService _notificationService;
 
-        public Handler(ILanvolioContext context, ILogger<SendEventInviteCommand> logger)
+        public Handler(ILanvolioContext context, ILogger<SendEventInviteCommand> logger, NotificationService notificationService)
         {
             _context = context;
             _logger = logger;
+            _notificationService = notificationService;
         }
         /// <summary>
         /// Returns NotFound when EventId matches no event. Otherwise the result is always the
@@ -51,6 +55,15 @@ public class SendEventInviteCommand:Command
             if(evt == null)
             {
                 return NotFound("Event does not exist!");
+            }
+
+            foreach (var contact in request.Contacts)
+            {
+                var message = $"Dear {contact.FirstName} {contact.LastName}. You are invited to {evt.Title} at {evt.VenueName} on {evt.StartDate:d}";
+                await Task.WhenAny([
+                    _notificationService.SendSMS(new TextMessage { Destination = [contact.PhoneNo], Message = message }),
+                    _notificationService.SendEmail(new EmailMessage { Body = message, From = "noreply@mailer.example", Subject = $"Invitation to {evt.Title}", To = [contact.Email] })
+                ]);
             }
             return Result.Success("Invitation sent to contacts");
         }

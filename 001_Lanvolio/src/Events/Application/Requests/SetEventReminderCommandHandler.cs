@@ -1,5 +1,6 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Events.Models.Entities;
+using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
 using Lanvolio.Utility.Requests;
 using MediatR;
@@ -10,8 +11,13 @@ namespace Lanvolio.Events.Application.Requests;
 public class SetEventReminderCommandHandler : ICommandHandler<SetEventReminderCommand, Guid>
 {
     private readonly ILanvolioContext _context;
+    private readonly UserIdentity _userIdentity;
 
-    public SetEventReminderCommandHandler(ILanvolioContext context) => _context = context;
+    public SetEventReminderCommandHandler(ILanvolioContext context, UserIdentity userIdentity)
+    {
+        _context = context;
+        _userIdentity = userIdentity;
+    }
 
     public async Task<IResult<Guid>> Handle(SetEventReminderCommand request, CancellationToken cancellationToken)
     {
@@ -28,7 +34,7 @@ public class SetEventReminderCommandHandler : ICommandHandler<SetEventReminderCo
             StartTime = request.StartTime,
             Interval = request.Interval,
             StopTime = request.StopTime,
-            CreatedBy = Guid.NewGuid()
+            CreatedBy = _userIdentity.UserId
         };
         _context.EventReminders.Add(reminder);
 

@@ -89,11 +89,11 @@ namespace Lanvolio.Users.Application.Requests
                     return;
                 }
 
-                var path = _webHostEnvironment.WebRootPath + $"email_template/delete_profile.html";
+                var path = _webHostEnvironment.WebRootPath + "/email_templates/delete_profile.html";
 
                 await _notificationService.SendEmail(new EmailMessage()
                 {
-                    Body = path,
+                    Body = await File.ReadAllTextAsync(path),
                     From = _configuration["Emails:Senders:Registration"],
                     To = new string[] { user.Email }
                 });

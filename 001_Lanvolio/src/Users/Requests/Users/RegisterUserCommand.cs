@@ -103,6 +103,7 @@ public class RegisterUserCommandHandler : CommandHandler<RegisterUserCommand, Gu
         _context.Users.Add(newUser);
         if (await _context.SaveChangesAsync(cancellationToken) > 0)
         {
+            await _mediator.Publish(new UserRegisteredEvent(newUser), cancellationToken);
             return Result.Success("Your profile has been created successfully", newUser.Id);
         }
 

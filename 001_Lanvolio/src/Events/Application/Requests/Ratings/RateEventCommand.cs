@@ -1,5 +1,6 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Events.Models.Entities;
+using Lanvolio.Utility;
 using Lanvolio.Utility.Requests;
 using Lanvolio.Utility.DTO.Results;
 using Microsoft.EntityFrameworkCore;
@@ -16,10 +17,12 @@ namespace Lanvolio.Events.Application.Requests.Ratings
     public class RateEventCommandHandler : ICommandHandler<RateEventCommand>
     {
         private readonly ILanvolioContext _context;
+        private readonly UserIdentity _userIdentity;
 
-        public RateEventCommandHandler(ILanvolioContext context)
+        public RateEventCommandHandler(ILanvolioContext context, UserIdentity userIdentity)
         {
             _context = context;
+            _userIdentity = userIdentity;
         }
         public async Task<IResult> Handle(RateEventCommand request, CancellationToken cancellationToken)
         {
@@ -40,13 +43,15 @@ namespace Lanvolio.Events.Application.Requests.Ratings
                 return Result.Failure("Invalid rating value");
             }
 
-            if (await _context.EventRatings.AnyAsync(d => d.UserId == Guid.NewGuid()))
+            if (await _context.EventRatings.AnyAsync(d => d.UserId == _userIdentity.UserId && d.EventId == request.EventId))
             {
                 return Result.Failure("You have already rated this event");
             }
 
             var rating = new EventRating
             {
+                EventId = request.EventId,
+                UserId = _userIdentity.UserId,
                 Rating = request.Rating,
                 DateCreated = DateTime.UtcNow
             };

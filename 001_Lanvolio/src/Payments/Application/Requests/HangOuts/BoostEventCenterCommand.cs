@@ -36,7 +36,7 @@ public class BoostHangOutLocationCommandHandler(ILanvolioContext context, UserId
         context.EventCenterBoostPurchases.Add(entity);
         if (await context.SaveChangesAsync(cancellationToken) > 0)
         {
-            return Result.Success("Boost purchase logged successfully");
+            return Result.Success("Boost purchase logged successfully", entity.ReferenceNo);
         }
 
         return Result.Failure("Unable to initiate payment process");

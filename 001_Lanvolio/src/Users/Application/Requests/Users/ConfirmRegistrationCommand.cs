@@ -45,7 +45,7 @@ namespace Lanvolio.Users.Application.Requests.Users
                 var user = await _IUserContext.Users.FindAsync(confirmationToken.UserId);
 
                 user.Status = RecordStatus.Active;
-                confirmationToken.Status = RecordStatus.Active;
+                confirmationToken.Status = RecordStatus.Invalidated;
 
                 if ((await _IUserContext.SaveChangesAsync(cancellationToken)) >= 1)
                 {

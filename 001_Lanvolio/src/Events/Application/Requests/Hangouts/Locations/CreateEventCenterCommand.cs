@@ -63,7 +63,8 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Locations
                 LgaId = request.LgaId,
                 Name = request.Name,
                 Description = request.Description,
-                UserId = _userIdentity.UserId
+                UserId = _userIdentity.UserId,
+                CreatedBy = _userIdentity.UserId
             };
 
             // create the location type.
@@ -79,6 +80,7 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Locations
             var isSave = await _context.SaveChangesAsync(cancellationToken) > 0;
             if (isSave)
             {
+                await _context.EventCentreTypes.Where(d => request.EventCenterTypes.Contains(d.Id)).LoadAsync(cancellationToken);
                 //Raise the event center created. 
                 await _publisher.Publish(new EventCentreCreatedEvent(location, request, DateTime.UtcNow,
                     _userIdentity.UserId));

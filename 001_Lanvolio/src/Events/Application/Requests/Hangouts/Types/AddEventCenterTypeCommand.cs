@@ -30,13 +30,13 @@ public class AddEventCenterTypeCommand : ICommand<EventCenterTypeDto>
         {
             // Names are matched exactly, so a name that differs only in letter case is not treated
             // as a duplicate.
-            var exist = await _context.EventCentres.AnyAsync(d => d.Name == request.Name);
+            var exist = await _context.EventCentreTypes.AnyAsync(d => d.Name == request.Name);
             if (exist)
             {
                 return Result.Failure<EventCenterTypeDto>("Type already exist", ResultCode.Failure);
             }
 
-            EventCentre type = new()
+            EventCentreType type = new()
             {
                 Id = Guid.NewGuid(),
                 Name = request.Name,
@@ -45,7 +45,7 @@ public class AddEventCenterTypeCommand : ICommand<EventCenterTypeDto>
                 DateCreated = DateTime.UtcNow
             };
 
-            _context.EventCentres.Add(type);
+            _context.EventCentreTypes.Add(type);
             // The id is set before saving, so the returned DTO carries the id generated here. If
             // the save affects zero rows, the result is a failure.
             if (await _context.SaveChangesAsync(cancellationToken) > 0)

@@ -14,7 +14,7 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Types
     {
         public string Name { get; set; } = null!;
         public string Description { get; set; } = null!;
-        public int TypeId { get; set; }
+        public Guid TypeId { get; set; }
 
         public class Handler : ICommandHandler<UpdateEventCenterTypeCommand>
         {
@@ -31,14 +31,14 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Types
                 CancellationToken cancellationToken)
             {
 
-                var type = await _context.EventCentres.FirstOrDefaultAsync(d => d.Name == request.Name);
+                var type = await _context.EventCentreTypes.FirstOrDefaultAsync(d => d.Id == request.TypeId);
                 if (type is null)
                 {
                     return Result.NotFound("EventCenterType not found!");
                 }
 
                 // check if name already exist
-                if (await _context.EventCentres.AnyAsync(d => d.Name == request.Name))
+                if (await _context.EventCentreTypes.AnyAsync(d => d.Name == request.Name && d.Id != request.TypeId))
                 {
                     return Result.Failure("EventCenterType already exist");
                 }
