@@ -40,7 +40,7 @@ public abstract class TestBase(ServiceFixture service)
     protected Task<JsonNode> Delete(string path, string token) => Send(HttpMethod.Delete, path, token);
 
     /// <summary>
-    /// Posts multipart form data; a byte array is sent as a file.
+    /// Posts multipart form data; a byte array is sent as a file and another array as repeated fields.
     /// </summary>
     protected Task<JsonNode> Form(string path, string token, Dictionary<string, object> fields)
     {
@@ -53,7 +53,7 @@ public abstract class TestBase(ServiceFixture service)
             }
             else
             {
-                foreach (var item in value is Guid[] ids ? ids.Cast<object>() : [value])
+                foreach (var item in value is Array items ? items.Cast<object>() : [value])
                 {
                     content.Add(new StringContent(item.ToString()), name);
                 }
