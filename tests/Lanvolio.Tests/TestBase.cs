@@ -117,22 +117,25 @@ public abstract class TestBase(ServiceFixture service)
     protected Guid Venue() => Db(c => c.EventCentres.First(d => d.Name == "Event Center one").Id);
 
     /// <summary>
-    /// Creates an event at the seeded venue (capacity 500) from today to the day after tomorrow.
+    /// The form of an event at the seeded venue (capacity 500) from the given day to two days later.
     /// </summary>
-    protected async Task<Guid> NewEvent(string token, int eventType = 1, decimal amount = 500, int startDay = 0)
+    protected Dictionary<string, object> EventForm(int startDay = 0, int eventType = 1, int numberOfTickets = 100, string title = "Launch party") => new()
     {
-        var created = await Form("/events", token, new()
-        {
-            ["title"] = "Launch party",
-            ["description"] = "Music and food",
-            ["venueId"] = Venue(),
-            ["startDate"] = Day(startDay),
-            ["endDate"] = Day(startDay + 2),
-            ["eventType"] = eventType,
-            ["amount"] = amount
-        });
-        return (Guid)Ok(created)["id"];
-    }
+        ["title"] = title,
+        ["description"] = "Music and food",
+        ["venueId"] = Venue(),
+        ["startDate"] = Day(startDay),
+        ["endDate"] = Day(startDay + 2),
+        ["eventType"] = eventType,
+        ["amount"] = 500,
+        ["numberOfTickets"] = numberOfTickets
+    };
+
+    /// <summary>
+    /// Creates a ticketed event (type 1, 500 a ticket) or a free one (type 0).
+    /// </summary>
+    protected async Task<Guid> NewEvent(string token, int eventType = 1, int startDay = 0) =>
+        (Guid)Ok(await Form("/events", token, EventForm(startDay, eventType)))["id"];
 
     /// <summary>
     /// Waits for what the service does after it has answered, such as an email on its way.

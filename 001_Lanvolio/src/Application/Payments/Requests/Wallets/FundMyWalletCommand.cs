@@ -91,6 +91,7 @@ namespace Lanvolio.Application.Payments.Requests.Wallets
                         Amount = request.Amount,
                         Id = Guid.NewGuid(),
                         Narration = "Wallet funding",   
+                        DateEntered = DateTime.UtcNow,
                         ReferenceNo = reference,
                         PaymentStatus = Lanvolio.Payments.Models.Enums.PaymentStatus.Pending,
                         UserId = _userIdentity.UserId,

@@ -50,7 +50,7 @@ namespace Lanvolio.Application.Payments.Requests.Wallets
                                 DrCr = s.DRCR,
                                 TransactionDate = s.DateCreated,
                                 TransactionRef = s.Payment.ReferenceNo,
-                            }).OrderBy(d => d.TransactionDate).Take(10).ToList()
+                            }).OrderByDescending(d => d.TransactionDate).Take(10).ToList()
                         }).FirstOrDefaultAsync();
                     return Result.Success<WalletDetailsDto>("",  details);
                 }

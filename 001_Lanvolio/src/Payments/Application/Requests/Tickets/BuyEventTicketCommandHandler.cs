@@ -49,6 +49,7 @@ public class BuyEventTicketCommandHandler : ICommandHandler<BuyEventTicketComman
                     d.StartDate,
                     d.EndDate,
                     EventTicketTypes = d.EventTickets
+                        .Where(s => s.Id == request.TicketTypeId)
                         .Select(s => new { s.Id, s.Amount, s.Name, s.Quantity })
                         .ToList(),
                     TicketPurchases = d.TicketPurchases
