@@ -64,6 +64,7 @@ using (var scope = app.Services.CreateScope())
     DbInitializer.SeedData(context);
 }
 
+app.UseStaticFiles();
 app.UseAuthentication();
 app.UseAuthorization();
 
@@ -143,6 +144,7 @@ Post<SetEventReminderCommand>(user, "/events/reminders");
 Post<DeleteEventReminderCommand>(user, "/events/reminders/delete");
 Post<SendEventInviteCommand>(user, "/events/invite");
 Post<ReactToEventCommand>(user, "/events/reactions");
+Post<AddEventCommentCommand>(user, "/events/comments");
 Get<GetEventCommentQuery>(user, "/events/comments");
 Put<UpdateEventCommentCommand>(user, "/events/comments");
 Post<RateEventCommand>(user, "/events/ratings");

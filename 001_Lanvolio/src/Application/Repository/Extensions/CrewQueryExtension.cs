@@ -35,7 +35,7 @@ namespace Lanvolio.Application.Repository.Extensions
           Members = d.CrewMembers
           .Select(s => new CrewMemberDto
           {
-            Id = d.Id,
+            Id = s.Id,
             MemberId = s.MemberId,
           })
           .ToList()

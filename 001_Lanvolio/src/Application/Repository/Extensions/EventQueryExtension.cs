@@ -51,8 +51,8 @@ public static class EventQueryExtension
     }
 
     /// <summary>
-    /// Applies the filters that the event model holds: event, owner, dates, type and a search
-    /// in title and description.
+    /// Applies the filters that the event model holds: event, owner, dates, type, personas and a
+    /// search in title and description.
     /// </summary>
     public static Task<PaginatedList<EventDto>> GetEventListing(this ILanvolioContext context, GetEventsQuery request, Guid userId)
     {
@@ -62,6 +62,7 @@ public static class EventQueryExtension
             .If(request.StartDate.HasValue, d => d.StartDate >= request.StartDate)
             .If(request.EndDate.HasValue, d => d.EndDate <= request.EndDate)
             .If(request.EventType.HasValue, d => d.EventType == request.EventType)
+            .If(request.PersonaIds?.Length > 0, d => d.EventPersonas.Any(p => request.PersonaIds.Contains(p.PersonaId.ToString())))
             .If(!string.IsNullOrWhiteSpace(request.SearchQuery),
                 d => d.Title.Contains(request.SearchQuery) || d.Description.Contains(request.SearchQuery))
             .OrderBy(d => d.StartDate)

@@ -27,7 +27,7 @@ public class SetRoleMenuCommandHandler : IRequestHandler<SetRoleMenuCommand, Res
     }
     public async Task<Result> Handle(SetRoleMenuCommand request, CancellationToken cancellationToken)
     {
-        var role = await _context.Roles.FirstOrDefaultAsync(d =>d.Id == request.RoleId);
+        var role = await _context.Roles.Include(d => d.RoleMenus).FirstOrDefaultAsync(d =>d.Id == request.RoleId);
 
         if (role is null)
         {

@@ -31,7 +31,7 @@ public class SetRolePermissionCommandHandler : CommandHandler<SetRolePermissionC
     {
         //verify role
         
-        var role = await _IUserContext.Roles.FirstOrDefaultAsync(d => d.Id == request.RoleId);
+        var role = await _IUserContext.Roles.Include(d => d.RolePermissions).FirstOrDefaultAsync(d => d.Id == request.RoleId);
 
         if (role == null)
         {

@@ -1,5 +1,6 @@
 using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
+using Lanvolio.Utility.Enums;
 using Lanvolio.Utility.Requests;
 using Lanvolio.Application.Repository;
 using Lanvolio.Users.Models.DTO;
@@ -24,7 +25,7 @@ public class GetUserRoleQuery : IQuery<List<UserRoleDto>>
             CancellationToken cancellationToken)
         {
             List<UserRoleDto> roles = await _context.UserRoles.Include(d => d.Role)
-                .Where(d => d.UserId == request.UserId)
+                .Where(d => d.UserId == request.UserId && d.Status == RecordStatus.Active)
                 .Select(d => new UserRoleDto
                 {
                     RoleName = d.Role.Name,

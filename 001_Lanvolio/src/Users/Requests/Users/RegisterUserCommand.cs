@@ -91,6 +91,7 @@ public class RegisterUserCommandHandler : CommandHandler<RegisterUserCommand, Gu
             Password = hashedPassword,
             DateCreated = DateTime.UtcNow,
             YearOfBirth = request.YearOfBirth,
+            CountryId = request.CountryId,
             StateId = request.StateId,
             TownId = request.TownId,
             LgaId = request.LgaId,

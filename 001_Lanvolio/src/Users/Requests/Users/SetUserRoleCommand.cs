@@ -21,7 +21,7 @@ public class SetUserRoleCommandHandler(ILanvolioContext IUserContext) : ICommand
 
     public async Task<IResult> Handle(SetUserRoleCommand request, CancellationToken cancellationToken)
     {
-        var user = await _IUserContext.Users.FirstOrDefaultAsync(d => d.Id == request.UserId);
+        var user = await _IUserContext.Users.Include(d => d.UserRoles).FirstOrDefaultAsync(d => d.Id == request.UserId);
         if (user == null)
         {
             return Result.NotFound("User profile does not exist");

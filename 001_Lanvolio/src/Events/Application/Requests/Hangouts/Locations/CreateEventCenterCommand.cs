@@ -63,6 +63,7 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Locations
                 LgaId = request.LgaId,
                 Name = request.Name,
                 Description = request.Description,
+                Address = request.Address,
                 UserId = _userIdentity.UserId,
                 CreatedBy = _userIdentity.UserId
             };

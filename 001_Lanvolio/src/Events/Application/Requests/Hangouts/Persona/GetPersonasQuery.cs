@@ -26,7 +26,7 @@ public class GetPersonasQuery : IQuery<List<PersonaDto>>
             // non-whitespace text, and it matches substrings, so "gam" finds "Gamer".
             var personas = await _context.Personas
                 .Where(d => d.Status == GenericStatus.Active)
-                .If(!string.IsNullOrWhiteSpace(request.Name), d => d.Name.Contains(request.Name))
+                .If(!string.IsNullOrWhiteSpace(request.Name), d => d.Name.ToLower().Contains(request.Name.ToLower()))
                 .Select(d => new PersonaDto
                 {
                     Id = d.Id,
