@@ -17,8 +17,7 @@ public class CrewsTests(ServiceFixture service) : TestBase(service)
         }));
 
         Assert.Equal(["m1", "m2"], crew["members"].AsArray().Select(d => (string)d["memberId"]).Order());
-        var image = Path.Combine(Path.GetTempPath(), "lanvolio-tests", ((string)crew["imageUrl"]).TrimStart('/'));
-        Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(image));
+        Assert.Equal([1, 2, 3], await Service.Client.GetByteArrayAsync((string)crew["imageUrl"]));
         Failed(await Form("/crews", user.Token, new() { ["name"] = name.ToUpper() }), $"Crew with name {name.ToUpper()} already exists");
     }
 
@@ -32,6 +31,7 @@ public class CrewsTests(ServiceFixture service) : TestBase(service)
         var crews = Ok(await Get("/crews", user.Token)).AsArray();
 
         Assert.Equal(crewId, (Guid)Assert.Single(crews)["id"]);
+        Assert.Equal(Db(c => c.CrewMembers.Where(d => d.CrewId == crewId).Select(d => d.Id).ToList()).Order(), crews[0]["members"].AsArray().Select(d => (Guid)d["id"]).Order());
     }
 
     [Fact]

@@ -20,9 +20,8 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         Assert.Equal("Event Center one", (string)evt["venueName"]);
         Assert.Equal(500, (int)evt["maxTicketPurchase"]);
         Assert.Equal("Regular", (string)Assert.Single(evt["ticketTypes"].AsArray())["name"]);
-        var image = (string)evt["imageUrl"];
-        Assert.StartsWith("/uploads/events/", image);
-        Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "lanvolio-tests", image.TrimStart('/'))));
+        Assert.StartsWith("/uploads/events/", (string)evt["imageUrl"]);
+        Assert.Equal([137, 80, 78, 71], await Service.Client.GetByteArrayAsync((string)evt["imageUrl"]));
     }
 
     [Fact]
@@ -94,8 +93,11 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
     {
         var user = await NewUser();
         var title = $"Picnic {Guid.NewGuid():N}";
+        var persona = Db(c => c.Personas.First().Id);
         var first = await NewEvent(user.Token);
-        var second = (Guid)Ok(await Form("/events", user.Token, EventForm(5, 0, title: title)))["id"];
+        var form = EventForm(5, 0, title: title);
+        form["personas"] = persona;
+        var second = (Guid)Ok(await Form("/events", user.Token, form))["id"];
         async Task<Guid[]> Ids(string query) => Ok(await Get("/events?" + query, user.Token))["items"].AsArray().Select(d => (Guid)d["id"]).ToArray();
 
         var page = Ok(await Get($"/events?userId={user.Id}&page=1&pageSize=1", user.Token));
@@ -107,6 +109,7 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         Assert.Equal([second], await Ids($"userId={user.Id}&eventType=0"));
         Assert.Equal([second], await Ids($"searchQuery={title}"));
         Assert.Equal([first], await Ids($"eventId={first}"));
+        Assert.Equal([second], await Ids($"userId={user.Id}&personaIds={persona}"));
     }
 
     [Fact]
@@ -138,7 +141,7 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         Ok(await Post("/tickets/buy", buyer.Token, new { eventId, ticketTypeId, ticketCount = 3, name = "Obi" }));
         Ok(await Post("/events/reactions", buyer.Token, new { eventId, reactionType = 1 }));
         Ok(await Post("/events/ratings", buyer.Token, new { eventId, rating = 4 }));
-        Db(c => { c.EventComments.Add(new EventComment { EventId = eventId, UserId = buyer.Id, Comment = "Nice", DateEntered = DateTime.UtcNow }); return c.SaveChanges(); });
+        Ok(await Post("/events/comments", buyer.Token, new { eventId, comment = "Nice" }));
 
         var insight = Ok(await Get($"/events/{eventId}/insight", user.Token));
 
@@ -260,9 +263,11 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
     {
         var user = await NewUser();
         var eventId = await NewEvent(user.Token);
-        var reply = new EventComment { UserId = user.Id, Comment = "Thanks", DateEntered = DateTime.UtcNow };
-        Db(c => { c.EventComments.Add(new EventComment { EventId = eventId, UserId = user.Id, Comment = "Great", DateEntered = DateTime.UtcNow, PostEventComments = [reply] }); return c.SaveChanges(); });
+        var commentId = (Guid)Ok(await Post("/events/comments", user.Token, new { eventId, comment = "Great" }));
+        Ok(await Post("/events/comments", user.Token, new { eventId, comment = "Thanks", commentId }));
         Ok(await Post("/events/reactions", user.Token, new { eventId, reactionType = 3 }));
+        Failed(await Post("/events/comments", user.Token, new { eventId = Guid.NewGuid(), comment = "x" }), "Event does not exist!");
+        Failed(await Post("/events/comments", user.Token, new { eventId, comment = "x", commentId = Guid.NewGuid() }), "Comment does not exist!");
 
         var comments = Ok(await Get($"/events/comments?eventId={eventId}", user.Token));
 

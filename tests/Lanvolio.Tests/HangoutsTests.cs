@@ -24,8 +24,9 @@ public class HangoutsTests(ServiceFixture service) : TestBase(service)
         var name = Name();
         var types = Db(c => c.EventCentreTypes.Take(2).ToDictionary(d => d.Id, d => d.Name));
 
-        var venue = Ok(await Post("/hangouts", user.Token, new { name, countryId = Db(c => c.Countries.First().Id), eventCenterTypes = types.Keys }));
+        var venue = Ok(await Post("/hangouts", user.Token, new { name, address = "12 Bode Thomas St", countryId = Db(c => c.Countries.First().Id), eventCenterTypes = types.Keys }));
 
+        Assert.Equal("12 Bode Thomas St", Db(c => c.EventCentres.Find((Guid)venue["id"]).Address));
         Assert.Equal(types.Values.Order(), venue["eventCenterTypes"].AsArray().Select(d => (string)d["name"]).Order());
         Failed(await Post("/hangouts", user.Token, new { name, countryId = Db(c => c.Countries.First().Id), eventCenterTypes = types.Keys }), "Event location already exist!");
     }
@@ -144,9 +145,9 @@ public class HangoutsTests(ServiceFixture service) : TestBase(service)
     }
 
     [Fact]
-    public async Task The_seeded_personas_are_listed_by_name()
+    public async Task The_seeded_personas_are_listed_by_any_part_of_the_name_in_any_case()
     {
-        var personas = Ok(await Get("/personas?name=Beach")).AsArray();
+        var personas = Ok(await Get("/personas?name=beach")).AsArray();
 
         Assert.Equal("Beach Bum", (string)Assert.Single(personas)["name"]);
     }

@@ -54,7 +54,6 @@ public class ServiceFixture : WebApplicationFactory<Program>
         builder.UseSetting("ConnectionStrings:DefaultConnection", Postgres + ";Database=lanvolio_test");
         builder.UseSetting("Notifications:Sms:GatewayUrl", "http://sms.test/sms");
         builder.UseSetting("Notifications:Smtp:Port", Smtp.Port.ToString());
-        builder.UseSetting("FileUpload:Folder", Path.Combine(Path.GetTempPath(), "lanvolio-tests"));
         builder.ConfigureTestServices(services =>
         {
             services.AddHttpClient("PaymentProviders").ConfigurePrimaryHttpMessageHandler(() => FlutterWave);

@@ -11,6 +11,7 @@ public class UsersTests(ServiceFixture service) : TestBase(service)
         var user = await NewUser();
 
         Assert.True(Db(c => c.Wallets.Any(d => d.UserId == user.Id)));
+        Assert.Equal(Db(c => c.Countries.First().Id), Db(c => c.Users.Find(user.Id).CountryId));
         var code = Db(c => c.UserRegistrationConfirmationCodes.Single(d => d.UserId == user.Id).ConfirmationCode);
         await Eventually(() => Service.Sms.Messages.Any(d => d.Contains($"Your confirmation code is {code}")));
         await Eventually(() => Service.Smtp.Messages.Count(d => d.Contains(user.Email)) == 2);
@@ -221,11 +222,13 @@ public class UsersTests(ServiceFixture service) : TestBase(service)
         var admin = await Admin();
         var roleId = (Guid)Ok(await Post("/roles", admin, new { name = $"Role {Guid.NewGuid():N}" }));
 
+        Ok(await Put("/roles/permissions", admin, new { roleId, permissionCode = new[] { "EVENTS_EDIT", "EVENTS_VIEW" } }));
+        Ok(await Put("/roles/menus", admin, new { roleId, menuIds = new[] { "events", "wallets" } }));
         Ok(await Put("/roles/permissions", admin, new { roleId, permissionCode = new[] { "EVENTS_EDIT" } }));
         Ok(await Put("/roles/menus", admin, new { roleId, menuIds = new[] { "events" } }));
 
-        Assert.Equal("EVENTS_EDIT", Db(c => c.RolePermissions.Single(d => d.RoleId == roleId).PermissionCode));
-        Assert.Equal("events", Db(c => c.RoleMenus.Single(d => d.RoleId == roleId).MenuId));
+        Assert.Equal("EVENTS_EDIT", Db(c => c.RolePermissions.Single(d => d.RoleId == roleId && !d.IsDeleted).PermissionCode));
+        Assert.Equal("events", Db(c => c.RoleMenus.Single(d => d.RoleId == roleId && !d.IsDeleted).MenuId));
     }
 
     [Fact]
@@ -234,7 +237,9 @@ public class UsersTests(ServiceFixture service) : TestBase(service)
         var user = await NewUser();
         var admin = await Admin();
         var roleId = (Guid)Ok(await Post("/roles", admin, new { name = $"Role {Guid.NewGuid():N}" }));
+        var oldRoleId = (Guid)Ok(await Post("/roles", admin, new { name = $"Role {Guid.NewGuid():N}" }));
 
+        Ok(await Put("/users/roles", admin, new { userId = user.Id, roleIds = new[] { oldRoleId, roleId } }));
         Ok(await Put("/users/roles", admin, new { userId = user.Id, roleIds = new[] { roleId } }));
 
         var roles = Ok(await Get($"/users/{user.Id}/roles", admin)).AsArray();
