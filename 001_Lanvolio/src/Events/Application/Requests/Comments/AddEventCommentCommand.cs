@@ -53,7 +53,7 @@ public class AddEventCommentCommand : Command<Guid>
 				repliedTo.PostEventComments.Add(comment);
 			}
 			var (isSaved, _) = await _context.SaveAsync(cancellationToken);
-			return isSaved ? Result.Success("Comment added successfully", comment.Id) : Failed<Guid>("Unable to add the comment", ResultCode.BadRequest);
+			return isSaved ? Result.Success("Comment added successfully", comment.Id) : Result.Failure<Guid>("Unable to add the comment", ResultCode.BadRequest);
 		}
 	}
 }
