@@ -6,6 +6,8 @@ namespace Lanvolio.Tests;
 
 public class EventsTests(ServiceFixture service) : TestBase(service)
 {
+    private void Ended(Guid eventId) => Db(c => { c.Events.Find(eventId).EndDate = DateTime.UtcNow.AddHours(-1); return c.SaveChanges(); });
+
     [Fact]
     public async Task Create_event_stores_it_at_the_venue_with_a_regular_ticket_type_and_its_image()
     {
@@ -18,7 +20,7 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         Assert.Equal("Event created successfully. Your event will be reviewed and published shortly", (string)created["message"]);
         var evt = Ok(created);
         Assert.Equal("Event Center one", (string)evt["venueName"]);
-        Assert.Equal(500, (int)evt["maxTicketPurchase"]);
+        Assert.Equal(100, (int)evt["maxTicketPurchase"]);
         Assert.Equal("Regular", (string)Assert.Single(evt["ticketTypes"].AsArray())["name"]);
         Assert.StartsWith("/uploads/events/", (string)evt["imageUrl"]);
         Assert.Equal([137, 80, 78, 71], await Service.Client.GetByteArrayAsync((string)evt["imageUrl"]));
@@ -54,7 +56,11 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         var updated = Ok(await Form("/events/update", user.Token, form));
 
         Assert.Equal("Garden party", (string)updated["title"]);
+        Assert.Equal(100, (int)updated["maxTicketPurchase"]);
         Assert.Equal(DateTime.Parse(Day(3)), (DateTime)Ok(await Get($"/events/{eventId}", user.Token))["startDate"]);
+        form["venueId"] = Guid.Empty;
+        Ok(await Form("/events/update", user.Token, form));
+        Assert.Equal(Venue(), Db(c => c.Events.Find(eventId).EventCentreId));
     }
 
     [Fact]
@@ -140,6 +146,7 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         Ok(await Post("/tickets/confirm", buyer.Token, new { referenceNo = (string)paid["referenceNo"] }));
         Ok(await Post("/tickets/buy", buyer.Token, new { eventId, ticketTypeId, ticketCount = 3, name = "Obi" }));
         Ok(await Post("/events/reactions", buyer.Token, new { eventId, reactionType = 1 }));
+        Ended(eventId);
         Ok(await Post("/events/ratings", buyer.Token, new { eventId, rating = 4 }));
         Ok(await Post("/events/comments", buyer.Token, new { eventId, comment = "Nice" }));
 
@@ -210,7 +217,8 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         var user = await NewUser();
         var eventId = await NewEvent((await NewUser()).Token);
 
-        var id = (Guid)Ok(await Post("/events/reminders", user.Token, new { eventId, interval = 30 }));
+        var id = (Guid)Ok(await Post("/events/reminders", user.Token, new { eventId, interval = 30, startTime = "09:00:00", stopTime = "18:00:00" }));
+        Assert.Equal(TimeSpan.FromHours(9), Db(c => c.EventReminders.Find(id).StartTime));
         Failed(await Post("/events/reminders/delete", (await NewUser()).Token, new { eventId }), "Reminder does not exist");
         Ok(await Post("/events/reminders/delete", user.Token, new { eventId }));
 
@@ -287,6 +295,7 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
         var deleted = new EventComment { EventId = eventId, UserId = user.Id, Comment = "Old", DateEntered = DateTime.UtcNow, RecordStatus = RecordStatus.Deleted };
         Db(c => { c.EventComments.AddRange(active, deleted); return c.SaveChanges(); });
 
+        Failed(await Put("/events/comments", (await NewUser()).Token, new { commentId = active.Id, comment = "Mine" }), "You do not have permission to update this comment!");
         Ok(await Put("/events/comments", user.Token, new { commentId = active.Id, comment = "Superb" }));
         Failed(await Put("/events/comments", user.Token, new { commentId = deleted.Id, comment = "New" }), "Comment does not exist!");
 
@@ -294,10 +303,11 @@ public class EventsTests(ServiceFixture service) : TestBase(service)
     }
 
     [Fact]
-    public async Task An_event_is_rated_once_after_it_has_started_with_a_rating_option()
+    public async Task An_event_is_rated_once_after_it_has_ended_with_a_rating_option()
     {
         var user = await NewUser();
         var started = await NewEvent(user.Token);
+        Ended(started);
         var later = await NewEvent(user.Token, startDay: 3);
 
         Failed(await Post("/events/ratings", user.Token, new { eventId = later, rating = 4 }), "Invalid attempt to rate event when not ended");

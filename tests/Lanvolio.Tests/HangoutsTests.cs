@@ -101,6 +101,7 @@ public class HangoutsTests(ServiceFixture service) : TestBase(service)
         var typeId = await NewType(user.Token, Name());
         var personas = Db(c => c.Personas.Select(d => d.Id).Take(2).ToArray());
 
+        Ok(await Put("/hangouts/types/personas", user.Token, new { eventCenterTypeId = typeId, personaIds = personas.Take(1) }));
         Ok(await Put("/hangouts/types/personas", user.Token, new { eventCenterTypeId = typeId, personaIds = personas }));
 
         Assert.Equal(personas.Order(), Db(c => c.EventCenterTypePersonas.Where(d => d.EventCentreTypeId == typeId).Select(d => d.PersonaId).ToList()).Order());
@@ -115,6 +116,7 @@ public class HangoutsTests(ServiceFixture service) : TestBase(service)
         var personaId = await NewPersona(user.Token, name);
 
         Assert.Equal(personaId, (Guid)Assert.Single(Ok(await Get($"/personas?name={name}")).AsArray())["id"]);
+        Assert.Equal(user.Id, Db(c => c.Personas.Find(personaId).CreatedBy));
         Failed(await Post("/personas", user.Token, new { name = name.ToUpper() }), "Persona already exist!. Please try again");
     }
 

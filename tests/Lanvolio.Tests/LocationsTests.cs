@@ -1,3 +1,8 @@
+using Lanvolio.Infrastructure.Repository;
+using Lanvolio.Locations.Models.Entities;
+using Lanvolio.Users.Models.Entities;
+using Microsoft.EntityFrameworkCore;
+
 namespace Lanvolio.Tests;
 
 public class LocationsTests(ServiceFixture service) : TestBase(service)
@@ -93,14 +98,16 @@ public class LocationsTests(ServiceFixture service) : TestBase(service)
     }
 
     [Fact]
-    public async Task Lgas_are_added_and_listed_by_state()
+    public async Task Lgas_are_added_and_listed_by_state_or_country()
     {
         var user = await NewUser();
-        var stateId = await NewState(user.Token, await NewCountry(user.Token));
+        var countryId = await NewCountry(user.Token);
+        var stateId = await NewState(user.Token, countryId);
 
         var lgaId = await NewLga(user.Token, stateId);
 
         Assert.Equal(lgaId, (Guid)Assert.Single(Ok(await Get($"/lgas?stateId={stateId}")).AsArray())["id"]);
+        Assert.Equal(lgaId, (Guid)Assert.Single(Ok(await Get($"/lgas?countryId={countryId}")).AsArray())["id"]);
     }
 
     [Fact]
@@ -130,7 +137,7 @@ public class LocationsTests(ServiceFixture service) : TestBase(service)
     }
 
     [Fact]
-    public async Task Cities_are_added_once_per_lga_or_state_and_listed()
+    public async Task Cities_are_added_once_per_lga_and_state_and_listed()
     {
         var user = await NewUser();
         var stateId = await NewState(user.Token, await NewCountry(user.Token));
@@ -138,7 +145,7 @@ public class LocationsTests(ServiceFixture service) : TestBase(service)
 
         var cityId = (Guid)Ok(await Post("/cities", user.Token, new { name = "Yaba", stateId, lgaId }))["id"];
 
-        Failed(await Post("/cities", user.Token, new { name = "Yaba", stateId }), "City already exist");
+        Failed(await Post("/cities", user.Token, new { name = "Yaba", stateId, lgaId }), "City already exist");
         Assert.Equal(cityId, (Guid)Assert.Single(Ok(await Get($"/cities?lgaId={lgaId}")).AsArray())["id"]);
         Assert.Single(Ok(await Get($"/cities?stateId={stateId}")).AsArray());
     }
@@ -154,5 +161,22 @@ public class LocationsTests(ServiceFixture service) : TestBase(service)
 
         Assert.Empty(Ok(await Get($"/cities?stateId={stateId}")).AsArray());
         Failed(await Delete($"/cities/{cityId}", user.Token), "City does not exist");
+    }
+
+    [Fact]
+    public void The_seed_completes_a_partly_seeded_database_on_the_rows_it_holds()
+    {
+        using var context = new LanvolioContext(new DbContextOptionsBuilder<LanvolioContext>().UseNpgsql(ServiceFixture.Postgres + ";Database=lanvolio_seed_test").Options);
+        context.Database.EnsureDeleted();
+        context.Database.Migrate();
+        var country = new Country { Name = "Ghana" };
+        var role = new Role { Name = "Admin" };
+        context.AddRange(country, role);
+        context.SaveChanges();
+
+        DbInitializer.SeedData(context);
+
+        Assert.Equal(country.Id, context.States.Single().CountryId);
+        Assert.Equal(role.Id, context.UserRoles.Single().RoleId);
     }
 }

@@ -57,6 +57,7 @@ public class PaymentsTests(ServiceFixture service) : TestBase(service)
 
         Failed(await Post("/wallets/credit", user.Token, new { referenceNo }), "Invalid payment record!");
         Service.FlutterWave.Paid[referenceNo] = 2500;
+        Failed(await Post("/wallets/credit", (await NewUser()).Token, new { referenceNo }), "Invalid payment");
         Ok(await Post("/wallets/credit", user.Token, new { referenceNo }));
         Failed(await Post("/wallets/credit", user.Token, new { referenceNo }), "Payment has already been applied");
         Failed(await Post("/wallets/credit", user.Token, new { referenceNo = "unknown" }), "Invalid payment");
@@ -153,12 +154,14 @@ public class PaymentsTests(ServiceFixture service) : TestBase(service)
     {
         var user = await NewUser();
         var eventId = await NewEvent(user.Token, eventType: 0);
-        Db(c => { c.Events.Find(eventId).MaxTicketPurchase = 1; return c.SaveChanges(); });
+        Db(c => { c.Events.Find(eventId).MaxTicketPurchase = 3; return c.SaveChanges(); });
 
         Failed(await Buy(user, Guid.NewGuid(), ticketTypeId: Guid.NewGuid()), "Invalid event or ticket");
         Failed(await Buy(user, eventId, ticketCount: 0), "Invalid ticket count");
-        Ok(await Buy(user, eventId, "Ada"));
-        Failed(await Buy(user, eventId, "Bisi"), "Tickets sold out");
+        Ok(await Buy(user, eventId, "Ada", 2));
+        Failed(await Buy(user, eventId, "Bisi", 2), "Tickets sold out");
+        Ok(await Buy(user, eventId, "Bisi"));
+        Failed(await Buy(user, eventId, "Chidi"), "Tickets sold out");
 
         var again = await Buy(user, eventId, "ADA");
         Assert.Equal("You're already part of this hangout", (string)again["message"]);
@@ -192,12 +195,14 @@ public class PaymentsTests(ServiceFixture service) : TestBase(service)
         var path = $"/payments/event-details?eventId={eventId}&ticketTypeId={ticketTypeId}&ticketCount=1";
 
         var details = Ok(await Get(path, user.Token));
-        Assert.Equal(500, (int)details["maxTicketPurchase"]);
+        Assert.Equal(100, (int)details["maxTicketPurchase"]);
         Assert.Equal(ticketTypeId, (Guid)Assert.Single(details["ticketTypes"].AsArray())["id"]);
         Assert.Equal("http://flutterwave.test", (string)details["paymentProviders"][0]["baseUrl"]);
 
-        Db(c => { c.Events.Find(eventId).MaxTicketPurchase = 1; return c.SaveChanges(); });
         Ok(await Buy(user, eventId));
+        var vip = (Guid)Ok(await Post("/events/ticket-types", user.Token, new { eventId, name = "VIP" }))["id"];
+        Assert.Equal(0, (int)Ok(await Get(path.Replace($"{ticketTypeId}", $"{vip}"), user.Token))["ticketTypes"][0]["purchaseCount"]);
+        Db(c => { c.Events.Find(eventId).MaxTicketPurchase = 1; return c.SaveChanges(); });
         Failed(await Get(path, user.Token), "Capacity exceeded");
     }
 

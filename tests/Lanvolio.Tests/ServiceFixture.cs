@@ -22,7 +22,7 @@ namespace Lanvolio.Tests;
 /// </summary>
 public class ServiceFixture : WebApplicationFactory<Program>
 {
-    private const string Postgres = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
+    public const string Postgres = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
 
     public FlutterWaveHandler FlutterWave { get; } = new();
     public SmsHandler Sms { get; } = new();

@@ -41,6 +41,8 @@ public class UsersTests(ServiceFixture service) : TestBase(service)
         Ok(await Post("/users/confirmation-code", user.Token, new { userId = user.Id }));
         var code = Db(c => c.UserRegistrationConfirmationCodes.Where(d => d.UserId == user.Id).Select(d => d.ConfirmationCode).ToList());
         Assert.Equal(2, code.Count);
+        Assert.Contains(Service.Sms.Messages, d => d.Contains(code[1]));
+        Assert.Contains(Service.Smtp.Messages, d => d.Contains(code[1]));
 
         Failed(await Post("/users/confirm", user.Token, new { confirmationCode = "x" }), "Invalid confirmation code");
         Ok(await Post("/users/confirm", user.Token, new { confirmationCode = code[1] }));
@@ -167,6 +169,7 @@ public class UsersTests(ServiceFixture service) : TestBase(service)
     {
         var user = await NewUser();
 
+        Failed(await Post("/users/delete", (await NewUser()).Token, new { userId = user.Id }), "You do not have permission to carry out this operation");
         Ok(await Post("/users/delete", user.Token, new { userId = user.Id }));
 
         Failed(await Post("/users/delete", user.Token, new { userId = user.Id }), "Invalid user profile");

@@ -25,22 +25,23 @@ public static class DbInitializer
             var userId = Guid.NewGuid();
             
             // The location chain is built before any table check because the admin user and the
-            // sample venue take these ids. The links run country to state to lga, and the city
-            // refers to both state and lga.
-            var country = new Country
+            // sample venue take these ids. A table that already holds rows gives its first row
+            // instead. The links run country to state to lga, and the city refers to both state
+            // and lga.
+            var country = context.Countries.FirstOrDefault() ?? new Country
             {
                 Id = Guid.NewGuid(),
                 Code = "NG",
                 Name = "Nigeria"
             };
-            var state = new State
+            var state = context.States.FirstOrDefault() ?? new State
             {
                 Id = Guid.NewGuid(),
                 Code = "LA",
                 Name = "Lagos",
                 CountryId = country.Id
             };
-            var lga = new Lga
+            var lga = context.Lgas.FirstOrDefault() ?? new Lga
             {
                 Id = Guid.NewGuid(),
                 Name = "Surulere",
@@ -133,9 +134,9 @@ public static class DbInitializer
             }
 
 
-            // The admin role is built whether or not it is added, because the user's role link
-            // below takes role.Id.
-            var role = new Role
+            // The admin role is built, or the first existing role taken, whether or not it is
+            // added, because the user's role link below takes role.Id.
+            var role = context.Roles.FirstOrDefault() ?? new Role
             {
                 Id = Guid.NewGuid(),
                 Name = "Admin",

@@ -47,10 +47,9 @@ public  class CreateEventCommandHandler:ICommandHandler<CreateEventCommand,Event
     {
         try
         {
-            // Rejects a request only when its whole period lies inside one of the caller's
-            // existing events. For example, an existing event on days 1–10 blocks a request for
-            // 3–5 but not one for 8–12.
-            if (await _context.Events.AnyAsync(d => d.CreatedBy == _userIdentity.UserId && request.StartDate >= d.StartDate && request.EndDate <= d.EndDate))
+            // Rejects a request whose period overlaps one of the caller's existing events. For
+            // example, an existing event on days 1–10 blocks a request for 3–5 and one for 8–12.
+            if (await _context.Events.AnyAsync(d => d.CreatedBy == _userIdentity.UserId && request.StartDate <= d.EndDate && request.EndDate >= d.StartDate))
             {
                 return Result.Failure<EventDto>("You already have an existing event slated for the same period");
             } 
@@ -80,9 +79,9 @@ public  class CreateEventCommandHandler:ICommandHandler<CreateEventCommand,Event
                     return Result.Failure<EventDto>("Tickets exceed centre capacity");
                 }
 
-                // The stored cap is always the venue capacity. For example, 50 requested at a
-                // venue with capacity 200 stores 200.
-                maxNumberOfTickets = venue.Capacity;
+                // The stored cap is the requested count, at most the venue capacity. For example,
+                // 50 requested at a venue with capacity 200 stores 50, and uncapped stores 200.
+                maxNumberOfTickets = Math.Min(maxNumberOfTickets, venue.Capacity);
             }
             else
             {
@@ -149,7 +148,7 @@ public  class CreateEventCommandHandler:ICommandHandler<CreateEventCommand,Event
             if (await  _context.SaveChangesAsync(cancellationToken) > 0)
             {
                  
-                _publisher.Publish(new EventCreatedEvent(evt.Id, request), cancellationToken);
+                await _publisher.Publish(new EventCreatedEvent(evt.Id, request), cancellationToken);
 
                 var evtDto = await _context.GetEventDetails(evt.Id, _userIdentity.UserId);
                 // Free events get a plain success message. Other types are told their event will

@@ -12,9 +12,6 @@ public  class SetEventReminderCommand:ICommand<Guid>
     public Guid EventId { get; set; }
 
     public int Interval { get; set; }
-    /// <summary>
-    /// The internal setters mean only code in this assembly can assign these times.
-    /// </summary>
-    public TimeSpan StartTime { get; internal set; }
-    public TimeSpan StopTime { get; internal set; }
+    public TimeSpan StartTime { get; set; }
+    public TimeSpan StopTime { get; set; }
 }

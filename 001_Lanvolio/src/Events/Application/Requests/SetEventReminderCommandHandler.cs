@@ -25,7 +25,7 @@ public class SetEventReminderCommandHandler : ICommandHandler<SetEventReminderCo
         if (eventRecord == null)
             return Result.NotFound<Guid>("Event does not exist");
 
-        if (eventRecord.EndDate < DateTime.UtcNow.Date || eventRecord.StartDate < DateTime.UtcNow.Date)
+        if (eventRecord.EndDate < DateTime.UtcNow.Date)
             return Result.Failure<Guid>("You cannot set reminder for past events");
 
         var reminder = new EventReminder()

@@ -63,7 +63,7 @@ public class UpdateEventCommandHandler : ICommandHandler<UpdateEventCommand, Eve
             if (maxTicket > venue.Capacity && request.EventType == EventType.InPerson)
                 return Result.Failure<EventDto>("Tickets exceed centre capacity");
 
-            maxTicket = venue.Capacity;
+            maxTicket = Math.Min(maxTicket, venue.Capacity);
         }
             
 
@@ -87,7 +87,7 @@ public class UpdateEventCommandHandler : ICommandHandler<UpdateEventCommand, Eve
         eventRecord.DateModified = DateTime.UtcNow;
         eventRecord.EventType = request.EventType;
         eventRecord.MaxTicketPurchase = maxTicket;
-        eventRecord.EventCentreId = request.VenueId;
+        eventRecord.EventCentreId = venue?.Id ?? eventRecord.EventCentreId;
         eventRecord.UserId = _userIdentity.UserId;
         eventRecord.AdCoverageTypeId = request.AdCoverageTypeId;
         eventRecord.AdPaymentTypeId = request.AdPaymentTypeId;
@@ -96,7 +96,7 @@ public class UpdateEventCommandHandler : ICommandHandler<UpdateEventCommand, Eve
         var record = await _context.SaveChangesAsync(cancellationToken);
         if (record > 0)
         {
-            _ = _publisher.Publish(new EventUpdatedEvent(_userIdentity, DateTime.UtcNow, request, eventRecord));
+            await _publisher.Publish(new EventUpdatedEvent(_userIdentity, DateTime.UtcNow, request, eventRecord));
             var data = await _context.GetEventDetails(request.EventId, _userIdentity.UserId);
             return Result.Success("Event updated successfully", data);
         }

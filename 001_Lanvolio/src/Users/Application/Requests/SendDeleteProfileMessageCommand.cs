@@ -55,7 +55,7 @@ namespace Lanvolio.Users.Application.Requests
 
                 if (await _IUserContext.SaveChangesAsync(cancellationToken) > 0)
                 {
-                    var t = Task.WhenAny(new List<Task>
+                    await Task.WhenAll(new List<Task>
                     {
                         SendDeleteProfileNotificationViaSMS(user),
                         SendDeleteProfileNotificationViaEmail(user)

@@ -36,7 +36,7 @@ public class DeleteRoleCommandHandler : IRequestHandler<DeleteRoleCommand, Resul
         
         if (await _context.SaveChangesAsync(cancellationToken) > 0)
         {
-            return Result.Success("Role deleted successful", false);
+            return Result.Success("Role deleted successful", true);
         }
         
         return Result.Failure<bool>("Unable to delete role at this time. Please try again");

@@ -28,6 +28,11 @@ public class DeleteUserCommandHandler : CommandHandler<DeleteUserCommand>
             return Result.Failure("Invalid user profile", ResultCode.NotFound);
         }
 
+        if (_userIdentity.UserType != UserType.Admin && user.Id != _userIdentity.UserId)
+        {
+            return Result.NoPermission("You do not have permission to carry out this operation");
+        }
+
         user.Status = RecordStatus.Deleted;
         if (await _userContext.SaveChangesAsync(cancellationToken) > 0)
         {

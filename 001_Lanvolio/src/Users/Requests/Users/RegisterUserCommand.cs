@@ -119,6 +119,7 @@ public class RegisterUserValidator : AbstractValidator<RegisterUserCommand>
         RuleFor(d => d.FirstName).NotEmpty();
         RuleFor(d => d.Email).NotEmpty();
         RuleFor(d => d.Password).NotEmpty();
+        RuleFor(d => d.ConfirmPassword).Equal(d => d.Password).When(d => d.ConfirmPassword != null).WithMessage("Passwords do not match");
         RuleFor(d => d.YearOfBirth).NotEmpty().Must(d =>
         {
             return (DateTime.UtcNow.Year - d) > 18;

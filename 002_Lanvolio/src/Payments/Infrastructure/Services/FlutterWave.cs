@@ -49,7 +49,7 @@ public class FlutterWave : IPaymentProvider
         var providerBaseUrl = $"{details.GetValueOrDefault("baseUrl")}/v3/payments";
         var secretKey = details.GetValueOrDefault("secretKey");
 
-        if (string.IsNullOrEmpty(providerBaseUrl) || string.IsNullOrEmpty(secretKey))
+        if (string.IsNullOrEmpty(details.GetValueOrDefault("baseUrl")) || string.IsNullOrEmpty(secretKey))
         {
             return string.Empty;
         }

@@ -50,7 +50,7 @@ internal class CreateWalletCommand : Command
                 var save = await _context.SaveAsync(cancellationToken);
                 if (save.Item1)
                 {
-                    _publisher.Publish(new WalletCreatedEvent(request, DateTime.UtcNow, _userIdentity));
+                    await _publisher.Publish(new WalletCreatedEvent(request, DateTime.UtcNow, _userIdentity));
                     return Result.Success("Wallet created successfully");
                 }
 

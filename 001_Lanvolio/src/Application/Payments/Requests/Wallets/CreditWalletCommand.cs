@@ -44,7 +44,7 @@ namespace Lanvolio.Application.Payments.Requests.Wallets
                     }
 
                     //get payment
-                    var payment = await _context.Payments.FirstOrDefaultAsync(d => d.ReferenceNo == request.ReferenceNo);
+                    var payment = await _context.Payments.FirstOrDefaultAsync(d => d.ReferenceNo == request.ReferenceNo && d.UserId == _userIdentity.UserId);
                     if (payment == null)
                     {
                         return Result.Failure("Invalid payment");
@@ -85,7 +85,7 @@ namespace Lanvolio.Application.Payments.Requests.Wallets
                     var result = await _context.SaveAsync(cancellationToken);
                     if (result.Item1)
                     {
-                        _publisher.Publish(new WalletCreditedEvent
+                        await _publisher.Publish(new WalletCreditedEvent
                         {
                             Command = request,
                             Amount= payment.Amount,

@@ -71,7 +71,7 @@ namespace Lanvolio.Application.Payments.Requests.Wallets
                         new PaginatedList<WalletTransactionDto>(
                             Array.Empty<WalletTransactionDto>(),
                             0, request.Page, request.PageSize
-                        ));
+                        )) { IsSuccess = false, Message = "Unable to fetch wallet transactions" };
                 }
             }
         }

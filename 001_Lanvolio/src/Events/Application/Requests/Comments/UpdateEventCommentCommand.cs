@@ -40,13 +40,17 @@ public class UpdateEventCommentCommand : Command
 				{
 					return NotFound("Comment does not exist!");
 				}
+				if (comment.UserId != _userIdentity.UserId)
+				{
+					return NoPermission("You do not have permission to update this comment!");
+				}
 				comment.Comment = request.Comment;
 				comment.DateModified = DateTime.UtcNow;
 				comment.ModifiedBy = _userIdentity.UserId;
 				var (isSaved, _) = await _context.SaveAsync(cancellationToken);
 				if (isSaved)
 				{
-					_publisher.Publish(new EventCommentUpdatedEvent(comment, request, _userIdentity, DateTime.UtcNow), cancellationToken);
+					await _publisher.Publish(new EventCommentUpdatedEvent(comment, request, _userIdentity, DateTime.UtcNow), cancellationToken);
 					return Result.Success("Comment updated successfully");
 				}
 				return Result.Failure("Unable to update the event", ResultCode.BadRequest);

@@ -57,7 +57,7 @@ namespace Lanvolio.Events.Application.Requests.Events
 
                     if (saveRes.Item1)
                     {
-                        _publisher.Publish(new EventCancelledEvent(request, DateTime.UtcNow, _userIdentity, evt), cancellationToken);
+                        await _publisher.Publish(new EventCancelledEvent(request, DateTime.UtcNow, _userIdentity, evt), cancellationToken);
                         return Result.Success("Event cancelled successfully");
                     }
 

@@ -33,7 +33,7 @@ namespace Lanvolio.Events.Application.Requests.Ratings
                 return Result.NotFound("Event not found!");
             }
 
-            if (eventObj.StartDate > DateTime.UtcNow)
+            if (eventObj.EndDate > DateTime.UtcNow)
             {
                 return Result.Failure("Invalid attempt to rate event when not ended");
             }

@@ -89,7 +89,7 @@ namespace Lanvolio.Events.Application.Requests.Reactions
                 var saveResult = await _context.SaveAsync(cancellationToken);
                 if (saveResult.Item1)
                 {
-                    _publisher.Publish(new EventReactionEvent(request, _userIdentity, DateTime.UtcNow, evt), cancellationToken);
+                    await _publisher.Publish(new EventReactionEvent(request, _userIdentity, DateTime.UtcNow, evt), cancellationToken);
 
 
                     var reactionSummary = await _context.GetEventCommentDetails(request.EventId, _userIdentity.UserId);

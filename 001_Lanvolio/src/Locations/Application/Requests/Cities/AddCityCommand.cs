@@ -28,7 +28,7 @@ public class AddCityCommand : Command<CityDto>
 
         public override async Task<IResult<CityDto>> Handle(AddCityCommand request, CancellationToken cancellationToken)
         {
-            if(await _context.Cities.AnyAsync(d => d.Name == request.Name && (d.LgaId == request.LgaId || d.StateId == request.StateId)))
+            if(await _context.Cities.AnyAsync(d => d.Name == request.Name && d.LgaId == request.LgaId && d.StateId == request.StateId))
             {
                 return Result.Failure<CityDto>("City already exist");
             }

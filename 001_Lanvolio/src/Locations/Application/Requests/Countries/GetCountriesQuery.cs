@@ -35,7 +35,7 @@ public class GetCountriesQuery : IQuery<List<CountryDto>>
                 Id = d.Id,
                 Name = d.Name,
                 CountryCode = d.Code,
-                FlagUrl = "https://files.example/files/flag/nigeria.png",
+                FlagUrl = "https://files.example/files/flag/" + d.Name.ToLower() + ".png",
                 States = d.States.Select(s => new StateDto
                 {
                     Id = s.Id,

@@ -28,6 +28,7 @@ public class UpdateCountryCommand : ICommand
             }
 
             country.Name = request.Name;
+            _context.Countries.Update(country);
 
             if(await _context.SaveChangesAsync() >= 1)
             {

@@ -1,6 +1,7 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Locations.Models.DTO;
 using Lanvolio.Utility.DTO.Results;
+using Lanvolio.Utility.Extensions;
 using Lanvolio.Utility.Requests;
 using Microsoft.EntityFrameworkCore;
 
@@ -22,7 +23,9 @@ public class GetLgaQuery: IQuery<List<LgaDto>>
 
         public override async Task<IResult<List<LgaDto>>> Handle(GetLgaQuery request, CancellationToken cancellationToken)
         {
-            var lgas = await _context.Lgas.Where(d => d.StateId == request.StateId).Select(d => new LgaDto
+            var lgas = await _context.Lgas.If(request.StateId != null, d => d.StateId == request.StateId)
+                .If(request.CountryId != null, d => _context.States.Any(s => s.Id == d.StateId && s.CountryId == request.CountryId))
+                .Select(d => new LgaDto
             {
                 Id = d.Id,
                 Name = d.Name

@@ -1,6 +1,7 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Locations.Models.DTO;
 using Lanvolio.Utility.DTO.Results;
+using Lanvolio.Utility.Extensions;
 using Lanvolio.Utility.Requests;
 using Microsoft.EntityFrameworkCore;
 
@@ -21,7 +22,7 @@ public class GetStatesQuery: IQuery<List<StateDto>>
 
         public async Task<IResult<List<StateDto>>> Handle(GetStatesQuery request, CancellationToken cancellationToken)
         {
-            var states = await _context.States.Where(x => x.CountryId == request.CountryId).Select(x => new StateDto
+            var states = await _context.States.If(request.CountryId != null, x => x.CountryId == request.CountryId).Select(x => new StateDto
             {
                 Id = x.Id,
                 Name = x.Name

@@ -45,9 +45,14 @@ public class GetEventPaymentDetailsQuery : IQuery<EventPaymentDetailDto>
                                     Amount = s.Amount,
                                     Description =  s.Description,
                                     Quantity =  s.Quantity,
-                                    PurchaseCount = d.TicketPurchases.Count
+                                    PurchaseCount = d.TicketPurchases.Count(p => p.EventTicketId == s.Id)
                                 }).ToList()
                         }).FirstOrDefaultAsync();
+
+                if (paymentDetails == null)
+                {
+                    return Result.NotFound<EventPaymentDetailDto>("Event does not exist");
+                }
 
                 if (!paymentDetails.IsPaymentAllowed)
                 {

@@ -80,11 +80,12 @@ public class BuyEventTicketCommandHandler : ICommandHandler<BuyEventTicketComman
 
             //CHECK IF SOLD OUT
             var ticketSold = await _context.TicketPurchases.Include(d => d.Payment)
-                .CountAsync(d => d.EventId == request.EventId &&
+                .Where(d => d.EventId == request.EventId &&
                                  d.Payment.PaymentStatus == PaymentStatus.Success &&
-                                 d.EventTicketId == request.TicketTypeId);
+                                 d.EventTicketId == request.TicketTypeId)
+                .SumAsync(d => d.TicketCount);
 
-            if (ticketSold >= eventInfo.MaxTicketPurchase)
+            if (ticketSold + request.TicketCount > eventInfo.MaxTicketPurchase)
                 return Result.Failure<TicketPurchaseInfo>("Tickets sold out", ResultCode.Warning);
 
             if (request.TicketCount <= 0)
@@ -155,7 +156,7 @@ public class BuyEventTicketCommandHandler : ICommandHandler<BuyEventTicketComman
             if (await _context.SaveChangesAsync(cancellationToken) > 0)
             {
                 //publish event: OTHER SERVICES THAT NEEDS TO RESPOND TO THIS IS LISTENED TO BY THEIR HANLDER
-                _ = _publisher.Publish(new TicketPurchasedEvent(request, ticketPurchase, _userIdentity),
+                await _publisher.Publish(new TicketPurchasedEvent(request, ticketPurchase, _userIdentity),
                     cancellationToken);
 
                 var response = new TicketPurchaseInfo(ticketPurchase.Id, ticketPurchase.Payment.ReferenceNo,

@@ -47,7 +47,7 @@ public class AddCrewMembersCommand: Command<List<CrewMemberDto>>
 
                 if (isSuccess)
                 {
-                    _publisher.Publish(
+                    await _publisher.Publish(
                         new CrewMemberAddedEvent(_userIdentity, request, DateTime.UtcNow), cancellationToken);
 
                     var response = crew.CrewMembers.Select(d =>

@@ -89,7 +89,7 @@ public class CreateCrewCommand : ICommand<CrewDto>
                 var affectedRows = await _context.SaveChangesAsync(cancellationToken);
                 if (affectedRows > 0)
                 {
-                    _publisher.Publish(new CrewCreatedEvent
+                    await _publisher.Publish(new CrewCreatedEvent
                     {
                         Command = request,
                         CreatedBy = _userIdentity,

@@ -57,7 +57,7 @@ public class DeleteCrewCommand : ICommand
                 {
                     foreach (var crew_ in crew)
                     {
-                        _publisher.Publish(new CrewDeletedEvent
+                        await _publisher.Publish(new CrewDeletedEvent
                         {
                             Crew = crew_,
                             DeletedBy = _userIdentity,

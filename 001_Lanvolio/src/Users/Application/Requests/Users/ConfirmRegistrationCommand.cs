@@ -49,7 +49,7 @@ namespace Lanvolio.Users.Application.Requests.Users
 
                 if ((await _IUserContext.SaveChangesAsync(cancellationToken)) >= 1)
                 {
-                    _mediator.Publish(new UserRegistrationConfirmedEvent()
+                    await _mediator.Publish(new UserRegistrationConfirmedEvent()
                     {
                         Email = user.Email,
                         FirstName = user.FirstName,

@@ -52,7 +52,7 @@ namespace Lanvolio.Users.Application.Requests.Users
 
                 if ((await _IUserContext.SaveChangesAsync(cancellationToken)) >= 1)
                 {
-                    _mediator.Publish(new ProfileDeletedEvent(request), cancellationToken);
+                    await _mediator.Publish(new ProfileDeletedEvent(request), cancellationToken);
                     return Result.Success("Account deleted!");
                 }
 
@@ -71,6 +71,6 @@ namespace Lanvolio.Users.Application.Requests.Users
             Command = command;
         }
 
-        private DeleteProfileCommand Command { get; }
+        public DeleteProfileCommand Command { get; }
     }
 }

@@ -70,7 +70,7 @@ public class FollowUserCommand(Guid userId) : Command<FollowUserResponseDto>
 
                 if ((await _context.SaveAsync(cancellationToken)).isSuccess)
                 {
-                    _publisher.Publish(
+                    await _publisher.Publish(
                         new UserFollowedEvent(
                             request,
                             request.UserId,

@@ -46,7 +46,7 @@ namespace Lanvolio.Users.Application.Requests.Users
                     return Result.Failure<User>("Invalid UserName Or Password", ResultCode.Unauthorized);
                 }
 
-                _mediator.Publish(new LoginEvent()
+                await _mediator.Publish(new LoginEvent()
                 {
                     Command = request,
                     IPAddress = request.IPAddress

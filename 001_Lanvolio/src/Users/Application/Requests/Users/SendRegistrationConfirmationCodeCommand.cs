@@ -40,7 +40,7 @@ namespace Lanvolio.Users.Application.Requests.Users
 					return Result.NotFound("Invalid user profile!");
 				}
 
-				var code = RandomNumberGenerator.GetInt32(999999).ToString("D6");
+				var code = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
 
 				UserRegistrationConfirmationCode userRegistrationConfirmationCode = new()
 				{
@@ -54,7 +54,7 @@ namespace Lanvolio.Users.Application.Requests.Users
 
 				if (await _userContext.SaveChangesAsync(cancellationToken) >= 1)
 				{
-					await Task.WhenAny([SendConfirmationCodeViaSMS(user, code), SendConfirmationCodeViaEmail(user, code)]);
+					await Task.WhenAll([SendConfirmationCodeViaSMS(user, code), SendConfirmationCodeViaEmail(user, code)]);
 
 					return Result.Success("Confirmation code sent successfully!");
 				}

@@ -1,6 +1,7 @@
 using Lanvolio.Application.Repository;
 using Lanvolio.Events.Models.DTO;
 using Lanvolio.Users.Models.Entities;
+using Lanvolio.Utility;
 using Lanvolio.Utility.DTO.Results;
 using Lanvolio.Utility.Requests;
 using Microsoft.EntityFrameworkCore;
@@ -16,10 +17,12 @@ public class CreatePersonaCommand : ICommand<PersonaDto>
     public class Handler : ICommandHandler<CreatePersonaCommand, PersonaDto>
     {
         private readonly ILanvolioContext _context;
+        private readonly UserIdentity _userIdentity;
 
-        public Handler(ILanvolioContext context)
+        public Handler(ILanvolioContext context, UserIdentity userIdentity)
         {
             _context = context;
+            _userIdentity = userIdentity;
         }
         public async Task<IResult<PersonaDto>> Handle(CreatePersonaCommand request, CancellationToken cancellationToken)
         {
@@ -36,7 +39,7 @@ public class CreatePersonaCommand : ICommand<PersonaDto>
                 Id = Guid.NewGuid(),
                 Name = request.Name,
                 Description = request.Description,
-                CreatedBy = Guid.NewGuid()
+                CreatedBy = _userIdentity.UserId
             };
 
             _context.Personas.Add(persona);

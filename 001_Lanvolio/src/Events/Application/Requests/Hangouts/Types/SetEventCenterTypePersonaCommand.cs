@@ -34,7 +34,8 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Types
                     PersonaId = d
                 });
 
-
+                _IEventContext.EventCenterTypePersonas.RemoveRange(
+                    _IEventContext.EventCenterTypePersonas.Where(d => d.EventCentreTypeId == request.EventCenterTypeId));
                 _IEventContext.EventCenterTypePersonas.AddRange(eventCenterTypePersonas);
                 if (await _IEventContext.SaveChangesAsync(cancellationToken) > 0)
                 {
