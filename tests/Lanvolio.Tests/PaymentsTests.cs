@@ -199,10 +199,10 @@ public class PaymentsTests(ServiceFixture service) : TestBase(service)
         Assert.Equal(ticketTypeId, (Guid)Assert.Single(details["ticketTypes"].AsArray())["id"]);
         Assert.Equal("http://flutterwave.test", (string)details["paymentProviders"][0]["baseUrl"]);
 
-        Ok(await Buy(user, eventId));
+        Ok(await Buy(user, eventId, ticketCount: 2));
         var vip = (Guid)Ok(await Post("/events/ticket-types", user.Token, new { eventId, name = "VIP" }))["id"];
         Assert.Equal(0, (int)Ok(await Get(path.Replace($"{ticketTypeId}", $"{vip}"), user.Token))["ticketTypes"][0]["purchaseCount"]);
-        Db(c => { c.Events.Find(eventId).MaxTicketPurchase = 1; return c.SaveChanges(); });
+        Db(c => { c.Events.Find(eventId).MaxTicketPurchase = 2; return c.SaveChanges(); });
         Failed(await Get(path, user.Token), "Capacity exceeded");
     }
 

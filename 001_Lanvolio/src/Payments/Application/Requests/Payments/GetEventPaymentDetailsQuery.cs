@@ -29,7 +29,7 @@ public class GetEventPaymentDetailsQuery : IQuery<EventPaymentDetailDto>
                         .Select(d => new EventPaymentDetailDto
                         {
                             EventId = d.Id,
-                            TicketCount = d.TicketPurchases.Count,
+                            TicketCount = d.TicketPurchases.Sum(p => p.TicketCount),
                             MaxTicketPurchase = d.MaxTicketPurchase,
                             EndDate = d.EndDate,
                             StartDate = d.StartDate,
