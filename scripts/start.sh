@@ -13,7 +13,7 @@ trap 'kill $(jobs -p) 2>/dev/null' EXIT
 DOTNET_ROLL_FORWARD=Major dotnet smtp4dev --db= --bindaddress=127.0.0.1 --smtpport=2525 \
   --imapport=5083 --pop3port=5084 --urls=http://127.0.0.1:5082 &
 dotnet run --project stubs -- --SecretKey="$key" &
-dotnet run --project 002_Lanvolio/src &
+dotnet run --project src/Lanvolio.Infrastructure &
 service=$!
 until curl -s http://127.0.0.1:5080/api/personas >/dev/null; do kill -0 $service; sleep 1; done
 PGPASSWORD=postgres psql -h 127.0.0.1 -U postgres -d lanvolio -q -v ON_ERROR_STOP=1 \
