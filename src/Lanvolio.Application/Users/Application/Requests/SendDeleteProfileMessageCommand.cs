@@ -22,19 +22,19 @@ namespace Lanvolio.Users.Application.Requests
 
         public class Handler : CommandHandler<SendDeleteProfileMessageCommand>
         {
-            private readonly ILanvolioContext _IUserContext;
+            private readonly ILanvolioContext _context;
             private readonly ILogger<SendDeleteProfileMessageCommand> _logger;
             private readonly NotificationService _notificationService;
             private readonly IWebHostEnvironment _webHostEnvironment;
             private readonly IConfiguration _configuration;
 
-            public Handler(ILanvolioContext IUserContext,
+            public Handler(ILanvolioContext context,
                 ILogger<SendDeleteProfileMessageCommand> logger,
                  NotificationService notificationService,
                 IWebHostEnvironment webHostEnvironment,
                 IConfiguration configuration)
             {
-                _IUserContext = IUserContext;
+                _context = context;
                 _logger = logger;
                 _notificationService = notificationService;
                 _webHostEnvironment = webHostEnvironment;
@@ -43,7 +43,7 @@ namespace Lanvolio.Users.Application.Requests
 
             public override async Task<IResult> Handle(SendDeleteProfileMessageCommand request, CancellationToken cancellationToken)
             {
-                var user = await _IUserContext.Users.FindAsync(request.UserId);
+                var user = await _context.Users.FindAsync(request.UserId);
 
                 if (user == null)
                 {
@@ -53,7 +53,7 @@ namespace Lanvolio.Users.Application.Requests
 
                 user.Status = Utility.Enums.RecordStatus.SUSPENDED;
 
-                if (await _IUserContext.SaveChangesAsync(cancellationToken) > 0)
+                if (await _context.SaveChangesAsync(cancellationToken) > 0)
                 {
                     await Task.WhenAll(new List<Task>
                     {

@@ -11,11 +11,11 @@ namespace Lanvolio.Users.Requests.Roles;
 
 public class AddRoleCommandHandler : IRequestHandler<AddRoleCommand, Result<Guid>>
 {
-    private readonly ILanvolioContext _IUserContext;
+    private readonly ILanvolioContext _context;
 
     public AddRoleCommandHandler(ILanvolioContext context)
     {
-        _IUserContext = context;
+        _context = context;
     }
 
 
@@ -23,7 +23,7 @@ public class AddRoleCommandHandler : IRequestHandler<AddRoleCommand, Result<Guid
     {
         // check if role already exist
 
-        if (await _IUserContext.Roles.AnyAsync(d => d.Name.ToLower() == request.Name.ToLower()))
+        if (await _context.Roles.AnyAsync(d => d.Name.ToLower() == request.Name.ToLower()))
         {
             return Result.Failure<Guid>("Role already exist");
         }
@@ -34,9 +34,9 @@ public class AddRoleCommandHandler : IRequestHandler<AddRoleCommand, Result<Guid
             Description = request.Description,
         };
 
-        _IUserContext.Roles.Add(role);
+        _context.Roles.Add(role);
 
-        if (await _IUserContext.SaveChangesAsync(cancellationToken) > 0)
+        if (await _context.SaveChangesAsync(cancellationToken) > 0)
         {
             return Result.Success("", role.Id);
         }

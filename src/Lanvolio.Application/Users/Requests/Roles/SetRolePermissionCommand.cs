@@ -20,18 +20,18 @@ public class SetRolePermissionCommand :Command
 
 public class SetRolePermissionCommandHandler : CommandHandler<SetRolePermissionCommand>
 {
-    private readonly ILanvolioContext _IUserContext;
+    private readonly ILanvolioContext _context;
 
-    public SetRolePermissionCommandHandler(ILanvolioContext IUserContext)
+    public SetRolePermissionCommandHandler(ILanvolioContext context)
     {
-        _IUserContext = IUserContext;
+        _context = context;
     }
     
     public override async Task<IResult> Handle(SetRolePermissionCommand request, CancellationToken cancellationToken)
     {
         //verify role
         
-        var role = await _IUserContext.Roles.Include(d => d.RolePermissions).FirstOrDefaultAsync(d => d.Id == request.RoleId);
+        var role = await _context.Roles.Include(d => d.RolePermissions).FirstOrDefaultAsync(d => d.Id == request.RoleId);
 
         if (role == null)
         {
@@ -51,7 +51,7 @@ public class SetRolePermissionCommandHandler : CommandHandler<SetRolePermissionC
             PermissionCode = d
         }));
 
-        if (await _IUserContext.SaveChangesAsync(cancellationToken) > 0)
+        if (await _context.SaveChangesAsync(cancellationToken) > 0)
         {
             return Result.Success("Permission saved successfully");
         }

@@ -18,16 +18,16 @@ public class UpdateRoleCommand :Command
 
 public class UpdateRoleCommandHandler : CommandHandler<UpdateRoleCommand>
 {
-    private readonly ILanvolioContext _IUserContext;
+    private readonly ILanvolioContext _context;
 
-    public UpdateRoleCommandHandler(ILanvolioContext IUserContext)
+    public UpdateRoleCommandHandler(ILanvolioContext context)
     {
-        _IUserContext = IUserContext;
+        _context = context;
     }
 
     public override async Task<IResult> Handle(UpdateRoleCommand request, CancellationToken cancellationToken)
     {
-        var role = await _IUserContext.Roles.FirstOrDefaultAsync(d => d.Id == request.RoleId);
+        var role = await _context.Roles.FirstOrDefaultAsync(d => d.Id == request.RoleId);
 
         if (role?.Status != RecordStatus.ACTIVE)
         {
@@ -38,7 +38,7 @@ public class UpdateRoleCommandHandler : CommandHandler<UpdateRoleCommand>
         role.Description = request.Description;
         role.DateModified = DateTime.UtcNow;
         
-        if (await _IUserContext.SaveChangesAsync(cancellationToken) > 0)
+        if (await _context.SaveChangesAsync(cancellationToken) > 0)
         {
             return Result.Success("Role updated successfully");
         }

@@ -15,18 +15,18 @@ public class DisableOrEnableUserProfileCommand : Command
 
 public class DisableOrEnableUserProfileCommandHandler : CommandHandler<DisableOrEnableUserProfileCommand>
 {
-    private readonly ILanvolioContext _IUserContext;
+    private readonly ILanvolioContext _context;
     private readonly UserIdentity _userIdentity;
 
-    public DisableOrEnableUserProfileCommandHandler(ILanvolioContext IUserContext, UserIdentity userIdentity)
+    public DisableOrEnableUserProfileCommandHandler(ILanvolioContext context, UserIdentity userIdentity)
     {
-        _IUserContext = IUserContext;
+        _context = context;
         _userIdentity = userIdentity;
     }
 
     public override async Task<IResult> Handle(DisableOrEnableUserProfileCommand request, CancellationToken cancellationToken)
     {
-        var user = await _IUserContext.Users.FirstOrDefaultAsync((d) => d.Id == request.UserId);
+        var user = await _context.Users.FirstOrDefaultAsync((d) => d.Id == request.UserId);
         
         if (user == null || user.Status == RecordStatus.Deleted)
         {
@@ -39,7 +39,7 @@ public class DisableOrEnableUserProfileCommandHandler : CommandHandler<DisableOr
         }
         
         user.Status = request.Value ? RecordStatus.Active : RecordStatus.Disabled;
-        if (await _IUserContext.SaveChangesAsync(cancellationToken) > 0)
+        if (await _context.SaveChangesAsync(cancellationToken) > 0)
         {
             return Result.Success($"Profile {(request.Value ? "Enabled" : "Disabled")}");
         }

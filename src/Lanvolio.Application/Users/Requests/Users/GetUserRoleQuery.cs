@@ -17,9 +17,9 @@ public class GetUserRoleQuery : IQuery<List<UserRoleDto>>
         UserId = userId;
     }
 
-    public class Handler(ILanvolioContext IUserContext) : QueryHandler<GetUserRoleQuery, List<UserRoleDto>>
+    public class Handler(ILanvolioContext context) : QueryHandler<GetUserRoleQuery, List<UserRoleDto>>
     {
-        private readonly ILanvolioContext _context = IUserContext;
+        private readonly ILanvolioContext _context = context;
 
         public override async Task<IResult<List<UserRoleDto>>> Handle(GetUserRoleQuery request,
             CancellationToken cancellationToken)

@@ -15,13 +15,13 @@ public class SetUserRoleCommand : ICommand
     public Guid[] RoleIds { get; set; }
 }
 
-public class SetUserRoleCommandHandler(ILanvolioContext IUserContext) : ICommandHandler<SetUserRoleCommand>
+public class SetUserRoleCommandHandler(ILanvolioContext context) : ICommandHandler<SetUserRoleCommand>
 {
-    private readonly ILanvolioContext _IUserContext = IUserContext;
+    private readonly ILanvolioContext _context = context;
 
     public async Task<IResult> Handle(SetUserRoleCommand request, CancellationToken cancellationToken)
     {
-        var user = await _IUserContext.Users.Include(d => d.UserRoles).FirstOrDefaultAsync(d => d.Id == request.UserId);
+        var user = await _context.Users.Include(d => d.UserRoles).FirstOrDefaultAsync(d => d.Id == request.UserId);
         if (user == null)
         {
             return Result.NotFound("User profile does not exist");
@@ -34,7 +34,7 @@ public class SetUserRoleCommandHandler(ILanvolioContext IUserContext) : ICommand
             UserId = request.UserId
         }));
 
-        if ((await _IUserContext.SaveChangesAsync(cancellationToken)) > 0)
+        if ((await _context.SaveChangesAsync(cancellationToken)) > 0)
         {
             return Result.Success("User role assigned successfully");
         }

@@ -13,9 +13,9 @@ public class UpdateUserCommandHandler :ICommandHandler<UpdateUserCommand>
 {
     private readonly ILanvolioContext _userContext;
 
-    public UpdateUserCommandHandler(ILanvolioContext IUserContext)
+    public UpdateUserCommandHandler(ILanvolioContext context)
     {
-        _userContext = IUserContext;
+        _userContext = context;
     }
 
     public async Task<IResult> Handle(UpdateUserCommand request, CancellationToken cancellationToken)

@@ -15,10 +15,10 @@ public class CancelPaymentCommandHandler: ICommandHandler<CancelPaymentCommand>
 
     public CancelPaymentCommandHandler(
         UserIdentity userIdentity,
-        ILanvolioContext IPaymentContext)
+        ILanvolioContext context)
     {
         _userIdentity = userIdentity;
-        _context = IPaymentContext;
+        _context = context;
     }
     public async Task<IResult> Handle(CancelPaymentCommand request, CancellationToken cancellationToken)
     {

@@ -19,14 +19,14 @@ namespace Lanvolio.Users.Application.Requests.Users
 
         public class Handler : CommandHandler<ConfirmRegistrationCommand>
         {
-            private readonly ILanvolioContext _IUserContext;
+            private readonly ILanvolioContext _context;
             private readonly ILogger _logger;
             private readonly IMediator _mediator;
             private readonly UserIdentity _userIdentity;
 
-            public Handler(ILanvolioContext IUserContext, ILogger<ConfirmRegistrationCommand> logger, IMediator mediator, UserIdentity userIdentity)
+            public Handler(ILanvolioContext context, ILogger<ConfirmRegistrationCommand> logger, IMediator mediator, UserIdentity userIdentity)
             {
-                _IUserContext = IUserContext;
+                _context = context;
                 _logger = logger;
                 _mediator = mediator;
                 _userIdentity = userIdentity;
@@ -34,7 +34,7 @@ namespace Lanvolio.Users.Application.Requests.Users
 
             public override async Task<IResult> Handle(ConfirmRegistrationCommand request, CancellationToken cancellationToken)
             {
-                var confirmationToken = await _IUserContext.UserRegistrationConfirmationCodes.Where(d => d.UserId == _userIdentity.UserId && d.ConfirmationCode == request.ConfirmationCode)
+                var confirmationToken = await _context.UserRegistrationConfirmationCodes.Where(d => d.UserId == _userIdentity.UserId && d.ConfirmationCode == request.ConfirmationCode)
                     .FirstOrDefaultAsync();
 
                 if (confirmationToken == null)
@@ -42,12 +42,12 @@ namespace Lanvolio.Users.Application.Requests.Users
                     return Result.NotFound("Invalid confirmation code");
                 }
 
-                var user = await _IUserContext.Users.FindAsync(confirmationToken.UserId);
+                var user = await _context.Users.FindAsync(confirmationToken.UserId);
 
                 user.Status = RecordStatus.Active;
                 confirmationToken.Status = RecordStatus.Invalidated;
 
-                if ((await _IUserContext.SaveChangesAsync(cancellationToken)) >= 1)
+                if ((await _context.SaveChangesAsync(cancellationToken)) >= 1)
                 {
                     await _mediator.Publish(new UserRegistrationConfirmedEvent()
                     {

@@ -18,20 +18,20 @@ namespace Lanvolio.Users.Application.Requests.Users
 
         public class Handler : CommandHandler<DeleteProfileCommand>
         {
-            private readonly ILanvolioContext _IUserContext;
+            private readonly ILanvolioContext _context;
             private readonly IMediator _mediator;
             private readonly UserIdentity _userIdentity;
 
-            public Handler(ILanvolioContext IUserContext, IMediator mediator, UserIdentity userIdentity)
+            public Handler(ILanvolioContext context, IMediator mediator, UserIdentity userIdentity)
             {
-                _IUserContext = IUserContext;
+                _context = context;
                 _mediator = mediator;
                 _userIdentity = userIdentity;
             }
 
             public override async Task<IResult> Handle(DeleteProfileCommand request, CancellationToken cancellationToken)
             {
-                User user = await _IUserContext.Users.FindAsync(request.UserId);
+                User user = await _context.Users.FindAsync(request.UserId);
 
                 if (user == null)
                 {
@@ -50,7 +50,7 @@ namespace Lanvolio.Users.Application.Requests.Users
 
                 user.Status = RecordStatus.Deleted;
 
-                if ((await _IUserContext.SaveChangesAsync(cancellationToken)) >= 1)
+                if ((await _context.SaveChangesAsync(cancellationToken)) >= 1)
                 {
                     await _mediator.Publish(new ProfileDeletedEvent(request), cancellationToken);
                     return Result.Success("Account deleted!");

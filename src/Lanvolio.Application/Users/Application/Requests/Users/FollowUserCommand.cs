@@ -15,13 +15,13 @@ public class FollowUserCommand(Guid userId) : Command<FollowUserResponseDto>
     public Guid UserId { get; } = userId;
 
     public class Handler(
-        ILanvolioContext IUserContext,
+        ILanvolioContext context,
         UserIdentity userIdentity,
         IPublisher publisher,
         ILogger<FollowUserCommand> logger
     ) : CommandHandler<FollowUserCommand, FollowUserResponseDto>
     {
-        private readonly ILanvolioContext _context = IUserContext;
+        private readonly ILanvolioContext _context = context;
         private readonly UserIdentity _userIdentity = userIdentity;
         private readonly IPublisher _publisher = publisher;
         private readonly ILogger _logger = logger;

@@ -18,14 +18,14 @@ namespace Lanvolio.Users.Application.Requests.Users
 	{
 		public Guid UserId { get; set; }
 
-		public class Handler(ILanvolioContext IUserContext,
+		public class Handler(ILanvolioContext context,
 			IWebHostEnvironment webHostEnvironment,
 			NotificationService notificationService,
 			ILogger<SendRegistrationConfirmationCodeCommand> logger,
 			IConfiguration configuration) : CommandHandler<SendRegistrationConfirmationCodeCommand>,
 			INotificationHandler<UserRegisteredEvent>
 		{
-			private readonly ILanvolioContext _userContext = IUserContext;
+			private readonly ILanvolioContext _userContext = context;
 			private readonly IWebHostEnvironment _webHostEnvironment = webHostEnvironment;
 			private readonly NotificationService _notificationService = notificationService;
 			private readonly IConfiguration _configuration = configuration;

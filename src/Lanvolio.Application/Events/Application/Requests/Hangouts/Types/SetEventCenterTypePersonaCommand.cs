@@ -18,12 +18,12 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Types
         public class Handler : ICommandHandler<SetEventCenterTypePersonaCommand>
         {
             private readonly ILogger _logger;
-            private readonly ILanvolioContext _IEventContext;
+            private readonly ILanvolioContext _context;
 
-            public Handler(ILogger<SetEventCenterTypePersonaCommand> logger, ILanvolioContext IEventContext)
+            public Handler(ILogger<SetEventCenterTypePersonaCommand> logger, ILanvolioContext context)
             {
                 _logger = logger;
-                _IEventContext = IEventContext;
+                _context = context;
             }
 
             public async Task<IResult> Handle(SetEventCenterTypePersonaCommand request, CancellationToken cancellationToken)
@@ -34,10 +34,10 @@ namespace Lanvolio.Events.Application.Requests.Hangouts.Types
                     PersonaId = d
                 });
 
-                _IEventContext.EventCenterTypePersonas.RemoveRange(
-                    _IEventContext.EventCenterTypePersonas.Where(d => d.EventCentreTypeId == request.EventCenterTypeId));
-                _IEventContext.EventCenterTypePersonas.AddRange(eventCenterTypePersonas);
-                if (await _IEventContext.SaveChangesAsync(cancellationToken) > 0)
+                _context.EventCenterTypePersonas.RemoveRange(
+                    _context.EventCenterTypePersonas.Where(d => d.EventCentreTypeId == request.EventCenterTypeId));
+                _context.EventCenterTypePersonas.AddRange(eventCenterTypePersonas);
+                if (await _context.SaveChangesAsync(cancellationToken) > 0)
                 {
                     return Result.Success("");
                 }

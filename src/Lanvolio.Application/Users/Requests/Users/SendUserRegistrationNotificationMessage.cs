@@ -21,9 +21,9 @@ namespace Lanvolio.Users.Requests.Users
             User = user;
         }
     }
-    internal class SendUserRegistrationNotificationMessageHandler(ILanvolioContext IUserContext, ILogger<SendUserRegistrationNotificationMessageHandler>logger, IWebHostEnvironment environment, NotificationService notificationService) : IRequestHandler<SendUserRegistrationNotificationMessage, Unit>, INotificationHandler<UserRegisteredEvent>
+    internal class SendUserRegistrationNotificationMessageHandler(ILanvolioContext context, ILogger<SendUserRegistrationNotificationMessageHandler>logger, IWebHostEnvironment environment, NotificationService notificationService) : IRequestHandler<SendUserRegistrationNotificationMessage, Unit>, INotificationHandler<UserRegisteredEvent>
     {
-        private readonly ILanvolioContext _userContext = IUserContext;
+        private readonly ILanvolioContext _userContext = context;
         private readonly ILogger _logger = logger;
         private readonly IWebHostEnvironment _environment = environment;
         private readonly NotificationService _notificationService = notificationService;
