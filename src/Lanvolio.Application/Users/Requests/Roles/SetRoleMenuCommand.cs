@@ -31,7 +31,7 @@ public class SetRoleMenuCommandHandler : IRequestHandler<SetRoleMenuCommand, Res
 
         if (role is null)
         {
-            return (Result)Result.NotFound<object>("Role does not exist");
+            return Result.NotFound<object>("Role does not exist");
 
         }
 
@@ -49,7 +49,7 @@ public class SetRoleMenuCommandHandler : IRequestHandler<SetRoleMenuCommand, Res
         
         if (await _context.SaveChangesAsync(cancellationToken) > 0)
         {
-            return (Result)Result.Success<object>("Menu set successfully", null);
+            return Result.Success<object>("Menu set successfully", null);
         }
         
         return Result.Failure("Unable to set role command");

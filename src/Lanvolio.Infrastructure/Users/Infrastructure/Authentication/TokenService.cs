@@ -51,7 +51,7 @@ namespace Lanvolio.Users.Infrastructure.Authentication
             var securityTokenDescriptor = new SecurityTokenDescriptor()
             {
                 Subject = claimsIdentity,
-                Expires = now.AddMinutes(Convert.ToInt32(_jwtConfig.ExpirationInMinutes)),
+                Expires = now.AddMinutes(_jwtConfig.ExpirationInMinutes),
                 SigningCredentials = signingCredentials,
                 Audience = _jwtConfig.Audience,
                 Issuer = _jwtConfig.Issuer

@@ -62,7 +62,7 @@ namespace Lanvolio.Application.Payments.Requests.Wallets
 
                     var reference = Guid.NewGuid().ToString();
 
-                    var userDetails = await _context.Users.Where(s => s.Id == _userIdentity.UserId && (int)s.Status == 1).Select(s => new
+                    var userDetails = await _context.Users.Where(s => s.Id == _userIdentity.UserId && s.Status == Utility.Enums.RecordStatus.Active).Select(s => new
                     {
                         Email = s.Email,
                         PhoneNo = s.PhoneNo,
